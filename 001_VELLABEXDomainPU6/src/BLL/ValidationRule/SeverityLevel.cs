@@ -1,0 +1,7 @@
+namespace VELLABEX.Domain.PU6.BLL.ValidationRule {
+	public enum SeverityLevel {
+		E1,
+		W1,
+		W2
+	}
+}

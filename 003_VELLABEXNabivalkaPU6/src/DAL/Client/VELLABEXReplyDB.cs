@@ -1,0 +1,79 @@
+using VELLABEX.Domain.PU6.DTO;
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.Linq;
+using System.Text;
+
+namespace VELLABEX.Nabivalka.PU6.DAL.Client
+{
+    public class VELLABEXReplyDB : BaseDB
+    {
+        public VELLABEXReply LoadFromDB(int reportID)
+        {
+            VELLABEXReply reply = null;
+            // Загружаем подтверждение
+            string query = @"select vellabexReplyID, vellabexReportID, vellabexStatus, payerID,formDate from tblVELLABEXReply where vellabexReportID = " + reportID;
+            using (SQLiteCommand cmd = new SQLiteCommand(query, BaseDB.GetConnection()))
+            {
+                SQLiteDataReader reader = cmd.ExecuteReader();
+                if (reader.Read())
+                {
+                    reply = new VELLABEXReply();
+
+                    reply.ReplyId = Convert.ToInt32(reader.GetDecimal(0));
+                    reply.ReportId = Convert.ToInt32(reader.GetDecimal(1));
+                    reply.Status = Convert.ToInt32(reader.GetInt16(2)) == Convert.ToInt32(ReplyStatusEnum.Error)
+                                ? ReplyStatusEnum.Error : ReplyStatusEnum.Accepted;
+                    reply.Date = reader.IsDBNull(4) ? DateTime.MinValue : Convert.ToDateTime(reader.GetValue(4));
+                    LoadMessagesFromDB(reply);
+                }
+                reader.Close();
+            }
+            return reply;
+        }
+
+        private void LoadMessagesFromDB(VELLABEXReply reply)
+        {
+            const string query = @"
+SELECT row.ORDERNUM, rm.MESSAGE 
+FROM TBLPPSREPLY AS reply
+INNER JOIN 
+  TBLPPSREPLYMESSAGE AS rm ON reply.PPSREPLYID = rm.PPSREPLYID
+LEFT OUTER JOIN 
+  TBLPPSREPORTROW AS row ON row.PPSREPORTROWID = rm.PPSROWID 
+WHERE (reply.PPSREPLYID = @ReplyId)
+ORDER BY row.orderNum";
+            using (SQLiteCommand cmd = new SQLiteCommand(query, GetConnection()))
+            {
+                cmd.Parameters.Add(CreateInputParameter("@ReplyId", DbType.Int32, reply.ReplyId));
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
+                {
+                    int rowNum = 0;
+                    string msg = "";
+                    while (reader.Read())
+                    {
+                        if (!reader.IsDBNull(0))
+                            rowNum = reader.GetInt32(0);
+                        msg = reader.GetString(1);
+                        if (rowNum == 0 && reply.Messages.ContainsKey(0))
+                            reply.Messages[0] += msg; // Объединяем сообщения, отображаемые в одной ячейке.
+                        else reply.Messages.Add(rowNum, msg);
+                    }
+                }
+            }
+        }
+
+        private int ReplyStatusToDB(ReplyStatusEnum status)
+        {
+            switch (status)
+            {
+                case ReplyStatusEnum.Accepted:
+                case ReplyStatusEnum.Error:
+                    return Convert.ToInt32(status);
+                default:
+                    throw new Exception();
+            }
+        }
+    }
+}

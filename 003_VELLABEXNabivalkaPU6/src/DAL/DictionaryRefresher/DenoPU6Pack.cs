@@ -1,0 +1,11 @@
+namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
+{
+	internal class DenoPU6Pack
+	{
+		public long Id { get; set; }
+		public decimal PaymentSum { get; set; }
+		public decimal ContributionSum { get; set; }
+		public decimal Contribution { get; set; }
+
+	}
+}
