@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using log4net;
+using VELLABEX.Nabivalka.PU6.Utils.HTMLPDFConverter;
 
 namespace VELLABEX.Nabivalka.PU6
 {
@@ -32,6 +33,9 @@ namespace VELLABEX.Nabivalka.PU6
             Process wordProcess = new Process();
             wordProcess.StartInfo = new ProcessStartInfo(filePath + ".pdf");
             wordProcess.StartInfo.UseShellExecute = true;
+            // Mono's shell-execute of a document fails: on Unix the document goes to xdg-open.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                wordProcess.StartInfo = new ProcessStartInfo("xdg-open", "\"" + filePath + ".pdf\"") { UseShellExecute = false };
             wordProcess.Start();
         }
 

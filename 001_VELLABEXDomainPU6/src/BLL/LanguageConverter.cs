@@ -152,6 +152,33 @@ namespace VELLABEX.Domain.PU6.BLL
             return new string(chars);
         }
 
+        /// <summary>
+        /// Как GetCyrillicString, но латинские I и V (допустимые в ФИО) остаются как есть
+        /// </summary>
+        public static string TryGetCyrillicStringWithSpecChars(string input)
+        {
+            if (input == null)
+            {
+                return null;
+            }
+            var chars = input.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (chars[i] >= StartCharEnAlphabet && chars[i] <= FinishCharEnAlphabet && chars[i] != 'I' && chars[i] != 'V')
+                {
+                    if (TableEnRu.ContainsKey(chars[i]))
+                    {
+                        chars[i] = TableEnRu[chars[i]];
+                    }
+                    else
+                    {
+                        return null;
+                    }
+                }
+            }
+            return new string(chars);
+        }
+
         public static bool IsSuccessConvertion(string input, string output)
         {
             if (input == null && output == null)

@@ -35,7 +35,7 @@ namespace VELLABEX.Domain.PU6.BLL
 		public IReportingPeriodsManager ReportingPeriods { get; protected set; }
 		public ILog Log;
 
-		public DataPU6vsPU3Rule DataPU6vsPU3Rule { get; protected set; }
+		public PackingRuleSet DataPU6vsPU3Rule { get; protected set; }
 		public DataPU6BankRule DataPU6BankRule { get; protected set; }
 
 		public PayerPU6FormsProjection PayerPU6StateProjection { get; set; }
@@ -49,10 +49,22 @@ namespace VELLABEX.Domain.PU6.BLL
 
 		public PU6ValidationContext()
 		{
-			DataPU6vsPU3Rule = new DataPU6vsPU3Rule();
+			DataPU6vsPU3Rule = new PackingRuleSet();
 			DataPU6BankRule = new DataPU6BankRule(0m, 0m, 0m);
 			ValidationLocation = ValidationLocation.SERVER;
 			CacheDb = new CacheDb();
+		}
+
+		/// <summary>
+		/// Тот же контекст для правил, которые проверяют через IPU6ValidationContextBase
+		/// </summary>
+		public IPU6ValidationContextBase ToBase()
+		{
+			return new PU6ValidationContextBase(PU6DB, SpecialMarkDB, ActivityTypeCodeDB, ProfessionDB, ProfessionDetailDB, VELLABEXRowDB, AverageSalaryDB, ClientPersonDB, null)
+			{
+				ValidationLocation = ValidationLocation,
+				IsCheckFromRecontrol = PU6Validator.IsCheckFromRecontrol
+			};
 		}
 
 		public void SetLogger(ILog log)

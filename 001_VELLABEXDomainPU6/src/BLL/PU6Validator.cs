@@ -50,7 +50,7 @@ namespace VELLABEX.Domain.PU6.BLL
         public int PayerId { get; set; }
         public long PackNum { get; set; }
 
-        public DataPU6vsPU3Rule DataPU6vsPU3Rule
+        public PackingRuleSet DataPU6vsPU3Rule
         {
             get { return _validationContext.DataPU6vsPU3Rule; }
         }

@@ -58,10 +58,10 @@ namespace VELLABEX.Domain.PU6.DAL {
         VELLABEXPayerDTO GetPreviousPayer(VELLABEXPayerDTO payer, PersonDTO person);
     }
 
-    public interface IPU6DB : IValidationContextItem {
+    public interface IPU6DB : IValidationContextItem, IPU6DBBase {
         PU6DTO Save(PU6DTO pu6);
         PU6DTO GetPU6Form(long pu6Id);
-        PU6DTO GetPrevPU6(PU6DTO pu6);//отчетный период предыдущих пу6 должен быть ранее переданного пу6.
+        new PU6DTO GetPrevPU6(PU6DTO pu6);//отчетный период предыдущих пу6 должен быть ранее переданного пу6.
         List<PU6DTO> GetUnpackedPU6Forms();
         List<PU6DTO> GetPU6Forms(long packId);
         List<PU6DTO> GetPU6Forms(string ensuranceNum, int payerid, int year);

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using VELLABEX.Domain.Base;
 
 namespace VELLABEX.Domain.PU6.DTO
 {

@@ -3,9 +3,9 @@ using VELLABEX.Domain.Base;
 
 namespace VELLABEX.Domain.PU6.Helpers
 {
-    public class Formatters
+    public static class Formatters
     {
-        public static string FormatDateToString(DateTime date)
+        public static string FormatDateToString(this DateTime date)
         {
             if (BaseDTO.IsNullValue(date))
             {

@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
 using VELLABEX.Nabivalka.PU6.DAL.Client;
-using VELLABEX.Nabivalka.PU6.Helpers;
 using VELLABEX.Nabivalka.PU6.LIB;
 using VELLABEX.Nabivalka.PU6.Model;
 

@@ -11,13 +11,13 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
             string fullString = string.Empty;
             switch (PU6Type)
             {
-                case PU6Type.Corrective: fullString = "Корректирующая (К)"; break;
+                case PU6Type.Correction: fullString = "Корректирующая (К)"; break;
                 case PU6Type.Initial: fullString = "Исходная (И)"; break;
-                case PU6Type.Cancellation: fullString = "Отменяющая (О)"; break;
-                case PU6Type.Pension: fullString = "Назначение пенсии (П)"; break;
+                case PU6Type.Rejection: fullString = "Отменяющая (О)"; break;
+                case PU6Type.PensionAssignment: fullString = "Назначение пенсии (П)"; break;
                 case PU6Type.InitialDebt: fullString = "Исходная (И) - <задолженность>"; break;
-                case PU6Type.PensionDebt: fullString = "Назначение пенсии (П) - <задолженность>"; break;
-                case PU6Type.CorrectiveDebt: fullString = "Корректирующая (К) - <задолженность>"; break;
+                case PU6Type.PensionAssignmentDebt: fullString = "Назначение пенсии (П) - <задолженность>"; break;
+                case PU6Type.CorrectionDebt: fullString = "Корректирующая (К) - <задолженность>"; break;
             }
             return fullString;
         }

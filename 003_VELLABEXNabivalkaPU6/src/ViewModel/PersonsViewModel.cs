@@ -132,7 +132,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
         private void FillPersons()
         {
             Persons.Clear();
-            PersonDTO[] personTable = personDB.GetPersons(FilterEnsuranceNum, FilterLastName, FilterFirstName, FilterMiddleName);
+            List<PersonDTO> personTable = personDB.GetPersons(FilterEnsuranceNum, FilterLastName, FilterFirstName, FilterMiddleName);
             foreach (PersonDTO person in personTable)
             {
                 Persons.Add(person);

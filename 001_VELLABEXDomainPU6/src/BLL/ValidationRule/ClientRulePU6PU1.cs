@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class ClientRulePU6PU1 : IRulePU6
+    public class ClientRulePU6PU1 : IRulePU6, IRulePU6Base
     {
         #region IRule Members
 
@@ -25,6 +25,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         #region IRulePU Members
 
         public bool Check(PU6ValidationContext context, PU6DTO pu6)
+        {
+            return Check(context.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PU6DTO pu6)
         {
             Messages = new List<RuleMessage>();
 

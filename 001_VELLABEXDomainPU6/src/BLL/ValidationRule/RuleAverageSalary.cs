@@ -7,7 +7,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// <summary>
     /// Сравнение сумм взносов плательщика с размером среднедневной зарплаты..
     /// </summary>
-    public class RuleAverageSalary : IRulePU6
+    public class RuleAverageSalary : IRulePU6, IRulePU6Base
     {
         public bool Important { get; set; }
 
@@ -23,6 +23,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         #region IRule Members
 
         public bool Check(PU6ValidationContext validationContext, PU6DTO pu6)
+        {
+            return Check(validationContext.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase validationContext, PU6DTO pu6)
         {
             Messages = new List<RuleMessage>();
             foreach (var con in pu6.Contributions)

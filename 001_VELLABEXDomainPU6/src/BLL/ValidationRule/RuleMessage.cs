@@ -29,6 +29,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             PU6 = pu6Form;
         }
 
+        public RuleMessage(RuleMessageType messageType, string text, int code, VELLABEXPayerDTO payer)
+            : this(messageType, text, code, payer, null)
+        {
+        }
+
         private static string GroupingKeySelector(RuleMessage message)
         {
             return message.PU6.EnsuranceNum + "_" + message.Code;

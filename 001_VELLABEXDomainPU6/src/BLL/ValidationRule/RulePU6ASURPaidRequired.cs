@@ -8,7 +8,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// <summary>
     /// Проверяет правило 101010 - недостаточно данных по АСУ РСО
     /// </summary>
-    public class RulePU6ASURPaidRequired : IRulePack
+    public class RulePU6ASURPaidRequired : IRulePack, IRulePackBase
     {
         public List<RuleMessage> Messages { get; set; }
         public bool Important { get; set; }
@@ -20,6 +20,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         }
 
         public bool Check(PU6ValidationContext validationContext, PackDTO pack)
+        {
+            return Check(validationContext.ToBase(), pack);
+        }
+
+        public bool Check(IPU6ValidationContextBase validationContext, PackDTO pack)
         {
             Messages.Clear();
             if (pack.PU6Type == PU6Type.Initial || pack.PU6Type == PU6Type.PensionAssignment || pack.PU6Type == PU6Type.PensionAssignmentDebt)

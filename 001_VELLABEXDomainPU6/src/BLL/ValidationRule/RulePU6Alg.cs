@@ -6,7 +6,7 @@ using VELLABEX.Domain.PU6.DTO;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class RulePU6Alg : IRulePack
+    public class RulePU6Alg : IRulePack, IRulePackBase
     {
         public List<RuleMessage> Messages { get; set; }
         public bool Important { get; set; }
@@ -17,6 +17,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         }
 
         public bool Check(PU6ValidationContext context, PackDTO pack)
+        {
+            return Check(context.ToBase(), pack);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PackDTO pack)
         {
             Messages = new List<RuleMessage>();
 

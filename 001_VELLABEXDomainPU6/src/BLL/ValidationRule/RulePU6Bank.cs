@@ -193,33 +193,6 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             return tillDate;
         }
 
-        private void PrintTable2(Dictionary<int, decimal> bank, Dictionary<int, decimal> pu6Contribs, Dictionary<int, decimal> availBank, int minYear, int maxYear)
-        {
-            FileStream f = new FileStream("d:\\\\table2_print.xls", FileMode.OpenOrCreate);
-            Helpers.LocalXLSWriter p = new Helpers.LocalXLSWriter(f);
-
-            p.BeginWrite();
-            p.WriteCell(0, 0, "Год");
-            p.WriteCell(0, 1, "Банк(АСУ Район)");
-            p.WriteCell(0, 2, "По формам ПУ-6 (в текущем году)");
-            p.WriteCell(0, 3, "По формам ПУ-6 (в других годах)");
-            p.WriteCell(0, 4, "Отклонение");
-
-            int i = 1;
-            for (int year = minYear; year <= maxYear; ++year)
-            {
-                p.WriteCell(i, 0, year);
-                p.WriteCell(i, 1, bank.ContainsKey(year) ? bank[year].ToString(CultureInfo.InvariantCulture) : 0.ToString());
-                p.WriteCell(i, 2, pu6Contribs.ContainsKey(year) ? pu6Contribs[year].ToString(CultureInfo.InvariantCulture) : 0.ToString());
-                p.WriteCell(i, 3, (bank[year] - (pu6Contribs.ContainsKey(year) ? pu6Contribs[year] : 0) - availBank[year]).ToString(CultureInfo.InvariantCulture));
-                p.WriteCell(i, 4, availBank[year].ToString(CultureInfo.InvariantCulture));
-                i++;
-            }
-
-            p.EndWrite();
-            f.Close();
-        }
-
         private decimal GetBank(Dictionary<int, decimal> bank, int year)
         {
             if (!bank.ContainsKey(year))

@@ -7,7 +7,7 @@ using VELLABEX.Domain.PU6.Helpers;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class RulePU6Dict : IRulePU6
+    public class RulePU6Dict : IRulePU6, IRulePU6Base
     {
         private bool _isRule103008Ignored;
 
@@ -38,6 +38,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         }
 
         public bool Check(PU6ValidationContext c, PU6DTO pu6)
+        {
+            return Check(c.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase c, PU6DTO pu6)
         {
             Messages = new List<RuleMessage>();
 

@@ -6,7 +6,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// <summary>
     /// Проверка плательщика на наличие признака ликвидации
     /// </summary>
-    public class RulePU6LiquidatedPayer : IRulePU6
+    public class RulePU6LiquidatedPayer : IRulePU6, IRulePU6Base
     {
         public bool Important { get; set; }
 
@@ -24,6 +24,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 
         public bool Check(PU6ValidationContext validationContext, PU6DTO pu6)
         {
+            return Check(validationContext.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase validationContext, PU6DTO pu6)
+        {
             Messages = new List<RuleMessage>();
             if (pu6.Payer == null)
                 return true;
@@ -39,7 +44,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                 {
                     if (pu6.PU6Type == PU6Type.Rejection)
                     {
-                        var prevPu6 = validationContext.PU6DB.GetPrevPU6(pu6);
+                        var prevPu6 = validationContext.PU6DBBase.GetPrevPU6(pu6);
                         if (prevPu6 != null && prevPu6.IsDebtRepayments)
                         {
                             return true;
@@ -60,7 +65,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                 {
                     if (!pu6.Payer.IsCheckRegAndLiqDates)
                     {
-                        if (PU6Validator.IsCheckFromRecontrol == true)
+                        if (validationContext.IsCheckFromRecontrol == true)
                         return true;
                     }
                 }

@@ -5,7 +5,7 @@ using VELLABEX.Domain.PU6.DTO;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class RulePU6RegistrationPayer : IRulePU6
+    public class RulePU6RegistrationPayer : IRulePU6, IRulePU6Base
     {
         public List<RuleMessage> Messages { get; set; }
         public bool Important { get; set; }
@@ -23,11 +23,16 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         /// </summary>
         public bool Check(PU6ValidationContext validationContext, PU6DTO pu6)
         {
+            return Check(validationContext.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase validationContext, PU6DTO pu6)
+        {
             Messages.Clear();
             if (pu6.Payer == null || pu6.Payer.GosRegDate == BaseDTO.DateTime_NullValue)
                 return true;
 
-            if (pu6.Payer.IsCheckRegAndLiqDates == false && PU6Validator.IsCheckFromRecontrol)
+            if (pu6.Payer.IsCheckRegAndLiqDates == false && validationContext.IsCheckFromRecontrol)
                 return true;
 
             if (pu6.Year < pu6.Payer.GosRegDate.Year)

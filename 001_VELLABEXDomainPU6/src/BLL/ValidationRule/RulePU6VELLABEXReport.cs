@@ -6,7 +6,7 @@ using VELLABEX.Domain.PU6.Helpers;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class RulePU6VELLABEXReport : IRulePU6
+    public class RulePU6VELLABEXReport : IRulePU6, IRulePU6Base
     {
         public List<RuleMessage> Messages { get; set; }
         public bool Important { get; set; }
@@ -17,6 +17,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         }
 
         public bool Check(PU6ValidationContext c, PU6DTO pu6)
+        {
+            return Check(c.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase c, PU6DTO pu6)
         {
             if (pu6.PU6Type == PU6Type.Rejection)
                 return true;

@@ -10,7 +10,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// Проверка расчётов по итоговым данным
     /// <remarks>Работает только для СПВ</remarks>
     /// </summary>
-    public class RulePU6ValuesAlgForm : IRulePU6
+    public class RulePU6ValuesAlgForm : IRulePU6, IRulePU6Base
     {
         #region Реализация IRulePU6
 
@@ -39,6 +39,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         /// <param name="pu6">ПУ-6, для которой производится проверка</param>
         /// <returns></returns>
         public bool Check(PU6ValidationContext context, PU6DTO pu6)
+        {
+            return Check(context.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PU6DTO pu6)
         {
             this.Messages = new List<RuleMessage>();
 
@@ -156,7 +161,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         /// Проверка за полученный период помесячных расчётов, которые связаны с ПУ-6
         /// </summary>
         /// <returns></returns>
-        public void CheckMonthContributions(PU6ValidationContext context, PU6DTO pu6)
+        public void CheckMonthContributions(IPU6ValidationContextBase context, PU6DTO pu6)
         {
             if (pu6.Contributions != null && pu6.Contributions.Count > 0)
             {

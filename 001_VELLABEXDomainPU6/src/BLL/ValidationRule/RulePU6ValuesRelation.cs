@@ -10,7 +10,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule {
     /// <summary>
     /// Класс реализует проверку 03 ВзаимосвязиЗначений
     /// </summary>
-    public class RulePU6ValuesRelation : IRulePU6 {
+    public class RulePU6ValuesRelation : IRulePU6, IRulePU6Base {
         /// <summary>
         /// Коды УП, для которых должен быть заполнен доп. параметр 1, а доп. параметр 2 должен быть из диапазона 0-60
         /// </summary>
@@ -94,7 +94,12 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule {
         /// <param name="context"></param>
         /// <param name="pu6"></param>
         /// <returns></returns>
-        public bool Check(PU6ValidationContext context, PU6DTO pu6) {
+        public bool Check(PU6ValidationContext context, PU6DTO pu6)
+        {
+            return Check(context.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PU6DTO pu6) {
             Messages = new List<RuleMessage>();
 
             var yearStart = new System.DateTime(pu6.Year, 1, 1);

@@ -9,7 +9,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// Проверка значений, связанных с видом ПУ-6
     /// <remarks>Работает только для СПВ</remarks>
     /// </summary>
-    public class RulePU6ValuesRelationPU6Type : IRulePU6
+    public class RulePU6ValuesRelationPU6Type : IRulePU6, IRulePU6Base
     {
         #region Реализация IRulePU6
 
@@ -38,6 +38,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         /// <param name="pu6">ПУ-6, для которой производится проверка</param>
         /// <returns></returns>
         public bool Check(PU6ValidationContext context, PU6DTO pu6)
+        {
+            return Check(context.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PU6DTO pu6)
         {
             this.Messages = new List<RuleMessage>();
 

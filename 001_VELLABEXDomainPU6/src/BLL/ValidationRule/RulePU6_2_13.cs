@@ -8,7 +8,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
     /// <summary>
     /// Класс правил верификации плательщика.
     /// </summary>
-    public class RulePU6_2_13 : IRulePU6
+    public class RulePU6_2_13 : IRulePU6, IRulePU6Base
     {
         #region Implementation of IRule
 
@@ -28,6 +28,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         #region Implementation of IRuleWithPayer
 
         public bool Check(PU6ValidationContext validationContext, PU6DTO pu6)
+        {
+            return Check(validationContext.ToBase(), pu6);
+        }
+
+        public bool Check(IPU6ValidationContextBase validationContext, PU6DTO pu6)
         {
             Messages = new List<RuleMessage>();
             if (pu6.PU6Type == PU6Type.Rejection)

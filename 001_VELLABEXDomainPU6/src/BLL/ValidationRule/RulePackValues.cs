@@ -4,7 +4,7 @@ using VELLABEX.Domain.PU6.DTO;
 
 namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
-    public class RulePackValues : IRulePack
+    public class RulePackValues : IRulePack, IRulePackBase
     {
         public List<RuleMessage> Messages { get; set; }
         public bool Important { get; set; }
@@ -15,6 +15,11 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         }
 
         public bool Check(PU6ValidationContext context, PackDTO pack)
+        {
+            return Check(context.ToBase(), pack);
+        }
+
+        public bool Check(IPU6ValidationContextBase context, PackDTO pack)
         {
             Messages = new List<RuleMessage>();
             decimal sumContribution = 0;

@@ -96,6 +96,15 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             "  and substr(ifnull(FName, ''),1,1) = substr(ifnull(@FNameInitial, ''),1,1) " +
             "  and substr(ifnull(MName, ''),1,1) = substr(ifnull(@MNameInitial, ''),1,1) ";
 
+        public static string selectPrevPU6Command = "select PU6ID,PU6PACKID,PUPID,PU6TYPE, " +
+            "    PAYERID,ENSURANCENUM,LNAME,FNAME,MNAME,YEAR, " +
+            "    QUARTER,TARIFF,PAYMENTSUM,CONTRIBUTIONSUM,CONTRIBUTION,ACTIVITYPERIODCOUNT,CONTRIBUTIONCOUNT, " +
+            "    FILLDATE, PHONE, ACTIVITYTYPECODE, PPSPROFESSIONID, PROFESSIONID, PROFESSIONDETAILID, " +
+            "    COMPLEXDOCTORCODE, SPECIALMARK1, SPECIALMARK2, " +
+            "    PROFESSIONCODE, PROFESSIONSUBCODE, IsOKRB, ByConclusion " +
+            "    from tblPU6 where EnsuranceNum = @EnsuranceNum and (Year < @Year or (Year = @Year and Quarter < @Quarter)) " +
+            "    order by Year desc, Quarter desc, PU6Id desc limit 1;";
+
         public static string updateFillDateCommand = "update tblPU6 set FillDate = @FillDate where PU6Id = @PU6Id";
 
         public PU6DTO Save(PU6DTO pu6)
@@ -185,6 +194,28 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             }
 
             return pu6;
+        }
+
+        /// <summary>
+        /// Последняя форма того же застрахованного лица за более ранний отчетный период
+        /// </summary>
+        public PU6DTO GetPrevPU6(PU6DTO pu6)
+        {
+            PU6DTO result = null;
+            using (SQLiteCommand command = new SQLiteCommand(selectPrevPU6Command, GetConnection()))
+            {
+                command.Parameters.Add(CreateInputParameter("@EnsuranceNum", DbType.String, pu6.EnsuranceNum));
+                command.Parameters.Add(CreateInputParameter("@Year", DbType.Int32, pu6.Year));
+                command.Parameters.Add(CreateInputParameter("@Quarter", DbType.Int32, pu6.Quarter));
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        result = ParseReader(reader);
+                    }
+                }
+            }
+            return result;
         }
 
         public PU6DTO GetPU6Form(Int64 pu6Id)

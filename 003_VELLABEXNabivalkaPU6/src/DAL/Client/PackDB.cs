@@ -231,14 +231,13 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         }
 
         /// <summary>
-        /// Всегда возвращает false.
+        /// Проверяет, есть ли уже пачка с таким номером (в базе один страхователь).
         /// </summary>
         /// <param name="payerId">Код страхователя</param>
         /// <param name="packNum">Номер пачки</param>
-        /// <returns>False</returns>
-        public bool IsPackNumExistsInManualProcessingQueue(int payerId, long packNum)
+        public bool IsPackNumExists(int payerId, long packNum)
         {
-            return false;
+            return IsExistPack(packNum);
         }
 
         /// <summary>
@@ -517,8 +516,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             //Заполняем страхователя
             pack.Payer = new PayerDB().GetPayer(int.MinValue);
 
-            //Для этого типа формы заполняем строку асура
-            if (pack.PU6Type == PU6Type.PU6REF1)
+            //Для пачек исходных форм и форм назначения пенсии заполняем строку асура
+            if (pack.PU6Type == PU6Type.Initial || pack.PU6Type == PU6Type.PensionAssignment)
             {
                 FillAsurPaidData(pack);
             }

@@ -23,8 +23,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
 
                     reply.ReplyId = Convert.ToInt32(reader.GetDecimal(0));
                     reply.ReportId = Convert.ToInt32(reader.GetDecimal(1));
-                    reply.Status = Convert.ToInt32(reader.GetInt16(2)) == Convert.ToInt32(ReplyStatusEnum.Error)
-                                ? ReplyStatusEnum.Error : ReplyStatusEnum.Accepted;
+                    reply.Status = Convert.ToInt32(reader.GetInt16(2)) == Convert.ToInt32(ReplyStatusEnum.ERROR)
+                                ? ReplyStatusEnum.ERROR : ReplyStatusEnum.OK;
                     reply.Date = reader.IsDBNull(4) ? DateTime.MinValue : Convert.ToDateTime(reader.GetValue(4));
                     LoadMessagesFromDB(reply);
                 }
@@ -68,8 +68,8 @@ ORDER BY row.orderNum";
         {
             switch (status)
             {
-                case ReplyStatusEnum.Accepted:
-                case ReplyStatusEnum.Error:
+                case ReplyStatusEnum.OK:
+                case ReplyStatusEnum.ERROR:
                     return Convert.ToInt32(status);
                 default:
                     throw new Exception();

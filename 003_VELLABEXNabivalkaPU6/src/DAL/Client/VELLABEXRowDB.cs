@@ -142,8 +142,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         {
             List<VELLABEXRowDTO> rows = new List<VELLABEXRowDTO>();
             string query = _selectRowCommandText + " left join tblppsReply reply on reply.vellabexReportId = p.vellabexReportId " +
-                           " where ifnull(vellabexStatus, " + Convert.ToInt32(ReplyStatusEnum.Accepted) + ") = " +
-                           Convert.ToInt32(ReplyStatusEnum.Accepted);
+                           " where ifnull(vellabexStatus, " + Convert.ToInt32(ReplyStatusEnum.OK) + ") = " +
+                           Convert.ToInt32(ReplyStatusEnum.OK);
 
             if (!ascSort)
             {
@@ -206,7 +206,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
 
             if (rowStartDate.Date > cancelDate.Date)
                 return false;
-            if (row.RowType == RowTypeEnum.D)
+            if (row.RowType == RowTypeEnum.DELETE)
                 return false;
 
             if (cancelDate.Date >= startDate.Date && cancelDate.Date <= endDate.Date)
