@@ -74,7 +74,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
                 tbQuarter.Text = string.Empty;
             }
 
-            if (this.viewModel.PU6Type != PU6Type.Undefined)
+            if (this.viewModel.PU6Type != PU6Type.None)
             {
                 tbTypeForm.Text = PU6TypeConverter.ToStr(this.viewModel.PU6Type);
             }

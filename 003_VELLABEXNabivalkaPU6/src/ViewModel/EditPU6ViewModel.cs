@@ -504,7 +504,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                 {
                     case PU6Type.Initial:
                     case PU6Type.Correction:
-                    case PU6Type.PensionByInitial:
+                    case PU6Type.PensionAssignment:
                         //1-начальная, 2-корректирующая, 4-пенсионная по начальной
                         actualProfessions = ProfessionCodeDB.GetActualProfession(StartQuarterDateTime, EndQuarterDateTime);
                         actualSpecialmarks = SpecialMarkDB.GetActualSpecialMark(StartQuarterDateTime, EndQuarterDateTime,
@@ -514,10 +514,10 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                                 Profession, SpecialMark);
                         break;
                     case PU6Type.Rejection:
-                    case PU6Type.RejectionByOrder:
-                    case PU6Type.RejectionPenByInit:
-                    case PU6Type.RejectionPenByOrder:
-                        //3-отменяющая, 5-аннулирующий по приказу,6-отменяющий пенсионная по начальной, 7-отменяющий пенсионная по приказу
+                    case PU6Type.InitialDebt:
+                    case PU6Type.PensionAssignmentDebt:
+                    case PU6Type.CorrectionDebt:
+                        //3-отменяющая, 5, 6, 7 - формы задолженности (одна запись о стаже без дат)
                         actualProfessions = ProfessionCodeDB.GetActualProfessionForRejectionForm();
                         actualSpecialmarks = SpecialMarkDB.GetActualSpecialMarkForRejectionForm(Profession);
                         actualActivityTypeCodes_Tariffs =
@@ -688,7 +688,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
             //заполняемый доп показатели в 0
             if (listActivityTypeCodeWithFillExtraToZero.Contains(
                     ActivityTypeCode)
-                && PU6Type != PU6Type.Rejection && PU6Type != PU6Type.RejectionByOrder && PU6Type != PU6Type.RejectionPenByInit && PU6Type != PU6Type.RejectionPenByOrder
+                && PU6Type != PU6Type.Rejection && PU6Type != PU6Type.InitialDebt && PU6Type != PU6Type.PensionAssignmentDebt && PU6Type != PU6Type.CorrectionDebt
                 )
             {
                 newActivityPeriodModel.Extra1 = 0;
@@ -813,12 +813,12 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
         {
             switch (Extra2TypeForm)
             {
-                case Extra2Type.NoFillingIn:
-                case Extra2Type.ComplexDoctorCode:
+                case Extra2Type.Nothing:
+                case Extra2Type.Route:
                     Extra21Sum = null;
                     Extra22Sum = null;
                     break;
-                case Extra2Type.ExtraHours:
+                case Extra2Type.HourMinute:
                     int minutes = 0;
                     int hours = 0;
                     foreach (ActivityPeriodViewModel activityPeriod in ActivityPeriods)
@@ -840,7 +840,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                         Extra22Sum = null;
                     }
                     break;
-                case Extra2Type.Driver:
+                case Extra2Type.Day:
                     int iDay = 0;
                     foreach (ActivityPeriodViewModel activityPeriod in ActivityPeriods)
                     {
@@ -874,7 +874,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     ValidateActivities();
                     break;
                 case "PU6Type":
-                    if (PU6Type == PU6Type.Rejection || PU6Type == PU6Type.RejectionByOrder || PU6Type == PU6Type.RejectionPenByInit || PU6Type == PU6Type.RejectionPenByOrder)
+                    if (PU6Type == PU6Type.Rejection || PU6Type == PU6Type.InitialDebt || PU6Type == PU6Type.PensionAssignmentDebt || PU6Type == PU6Type.CorrectionDebt)
                     {
                         DeleteActivityPeriods();
                         Contribution = null;
@@ -1086,10 +1086,10 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     break;
                 case PU6Type.Initial:
                 case PU6Type.Correction:
-                case PU6Type.PensionByInitial:
-                case PU6Type.RejectionByOrder:
-                case PU6Type.RejectionPenByInit:
-                case PU6Type.RejectionPenByOrder:
+                case PU6Type.PensionAssignment:
+                case PU6Type.InitialDebt:
+                case PU6Type.PensionAssignmentDebt:
+                case PU6Type.CorrectionDebt:
                     ContributionAccess = true;
                     if (Contribution == null)
                     {
@@ -1303,13 +1303,13 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     {
                         switch (extra2TypeTemp)
                         {
-                            case Extra2Type.NoFillingIn:
+                            case Extra2Type.Nothing:
                                 Extra21Access = false;
                                 Extra22Access = false;
                                 break;
-                            case Extra2Type.ExtraHours:
-                                if (PU6Type != PU6Type.RejectionByOrder && PU6Type != PU6Type.RejectionPenByOrder &&
-                                    PU6Type != PU6Type.RejectionPenByInit)
+                            case Extra2Type.HourMinute:
+                                if (PU6Type != PU6Type.InitialDebt && PU6Type != PU6Type.CorrectionDebt &&
+                                    PU6Type != PU6Type.PensionAssignmentDebt)
                                 {
                                     Extra21Access = true;
                                     Extra22Access = true;
@@ -1320,13 +1320,13 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                                     Extra22Access = false;
                                 }
                                 break;
-                            case Extra2Type.ComplexDoctorCode:
+                            case Extra2Type.Route:
                                 Extra21Access = true;
                                 Extra22Access = false;
                                 break;
-                            case Extra2Type.Driver:
-                                if (PU6Type != PU6Type.RejectionByOrder && PU6Type != PU6Type.RejectionPenByOrder &&
-                                    PU6Type != PU6Type.RejectionPenByInit)
+                            case Extra2Type.Day:
+                                if (PU6Type != PU6Type.InitialDebt && PU6Type != PU6Type.CorrectionDebt &&
+                                    PU6Type != PU6Type.PensionAssignmentDebt)
                                 {
                                     Extra21Access = true;
                                     Extra22Access = false;
@@ -1411,7 +1411,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
             {
                 case PU6Type.Initial:
                 case PU6Type.Correction:
-                case PU6Type.PensionByInitial:
+                case PU6Type.PensionAssignment:
                     //количество записей не регулируется
                     rezult = true;
                     break;
@@ -1428,9 +1428,9 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                         }
                     }
                     break;
-                case PU6Type.RejectionByOrder:
-                case PU6Type.RejectionPenByInit:
-                case PU6Type.RejectionPenByOrder:
+                case PU6Type.InitialDebt:
+                case PU6Type.PensionAssignmentDebt:
+                case PU6Type.CorrectionDebt:
                     if (ActivityPeriods.Count == 1)
                     {
                         rezult = true;
@@ -1459,16 +1459,16 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
             switch (PU6Type)
             {
                 case PU6Type.Initial:
-                case PU6Type.PensionByInitial:
+                case PU6Type.PensionAssignment:
                     rezult = AreValidActivityPeriodDatesInInitialOrPensionPU6Form(activityPeriod);
                     break;
                 case PU6Type.Correction:
                     rezult = AreValidActivityPeriodDatesInCorrectionPU6Form(activityPeriod);
                     break;
                 case PU6Type.Rejection:
-                case PU6Type.RejectionByOrder:
-                case PU6Type.RejectionPenByInit:
-                case PU6Type.RejectionPenByOrder:
+                case PU6Type.InitialDebt:
+                case PU6Type.PensionAssignmentDebt:
+                case PU6Type.CorrectionDebt:
                     //валидация для отменяющей формы
                     rezult = AreValidActivityPeriodDatesInRejectionPU6Form(activityPeriod);
                     break;
@@ -1731,19 +1731,19 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     break;
                 case PU6Type.Initial:
                 case PU6Type.Correction:
-                case PU6Type.PensionByInitial:
-                case PU6Type.RejectionByOrder:
-                case PU6Type.RejectionPenByInit:
-                case PU6Type.RejectionPenByOrder:
+                case PU6Type.PensionAssignment:
+                case PU6Type.InitialDebt:
+                case PU6Type.PensionAssignmentDebt:
+                case PU6Type.CorrectionDebt:
                     foreach (ActivityPeriodViewModel activityPeriod in ActivityPeriods)
                     {
                         switch (this.Extra2TypeForm)
                         {
-                            case Extra2Type.NoFillingIn:
+                            case Extra2Type.Nothing:
                                 break;
-                            case Extra2Type.Driver:
-                                if (PU6Type != PU6Type.RejectionByOrder && PU6Type != PU6Type.RejectionPenByInit &&
-                                    PU6Type != PU6Type.RejectionPenByOrder)
+                            case Extra2Type.Day:
+                                if (PU6Type != PU6Type.InitialDebt && PU6Type != PU6Type.PensionAssignmentDebt &&
+                                    PU6Type != PU6Type.CorrectionDebt)
                                 {
                                     if (activityPeriod.Extra1 == null)
                                     {
@@ -1754,9 +1754,9 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                                     }
                                 }
                                 break;
-                            case Extra2Type.ExtraHours:
-                                if (PU6Type != PU6Type.RejectionByOrder && PU6Type != PU6Type.RejectionPenByInit &&
-                                    PU6Type != PU6Type.RejectionPenByOrder)
+                            case Extra2Type.HourMinute:
+                                if (PU6Type != PU6Type.InitialDebt && PU6Type != PU6Type.PensionAssignmentDebt &&
+                                    PU6Type != PU6Type.CorrectionDebt)
                                 {
                                     if (activityPeriod.Extra1 == null)
                                     {
@@ -1776,7 +1776,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                                     }
                                 }
                                 break;
-                            case Extra2Type.ComplexDoctorCode:
+                            case Extra2Type.Route:
                                 if (activityPeriod.Extra1 != 1 && activityPeriod.Extra1 != 2)
                                 {
                                     AddErrorInActivityPeriodsDictionary(activityPeriod, "Extra1",
@@ -1870,7 +1870,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
         /// <returns>результат</returns>
         public static Extra2Type GetExtra2Type(string activityTypeCode)
         {
-            Extra2Type result = Extra2Type.NoFillingIn;
+            Extra2Type result = Extra2Type.Nothing;
             if (dictionaryRuleForExtra2.ContainsKey(activityTypeCode))
                 result = (Extra2Type)dictionaryRuleForExtra2[activityTypeCode];
             return result;
