@@ -24,6 +24,7 @@ namespace VELLABEX.Nabivalka.PU6
         private ToolStripMenuItem mnuForms;
         private ToolStripMenuItem mnuPacks;
         private ToolStripMenuItem mnuPersons;
+        private ToolStripMenuItem mnuReports;
         private ToolStripMenuItem mnuService;
         private TabControl tabControl;
         private TabPage tabOperative;
@@ -61,10 +62,25 @@ namespace VELLABEX.Nabivalka.PU6
         {
             InitializeComponent();
             Text = "ПУ-6";
+            InitFormCommands();
+            InitCheckCommands();
+            InitPackCommands();
+            InitPersonCommands();
+            InitReportCommands();
+            InitServiceCommands();
             FillFilterSources();
             RefreshOperative();
             RefreshArchive();
         }
+
+        // Commands of each area, in the MainForm.<Area>.cs parts: forms (entering, editing, deleting),
+        // checking and printing forms, packs, persons, reports, service windows.
+        partial void InitFormCommands();
+        partial void InitCheckCommands();
+        partial void InitPackCommands();
+        partial void InitPersonCommands();
+        partial void InitReportCommands();
+        partial void InitServiceCommands();
 
         /// <summary>
         /// Формы оперативного списка, выделенные в таблице
@@ -298,6 +314,7 @@ namespace VELLABEX.Nabivalka.PU6
             mnuForms = new ToolStripMenuItem("Формы ПУ-6");
             mnuPacks = new ToolStripMenuItem("Пачки");
             mnuPersons = new ToolStripMenuItem("Застрахованные лица");
+            mnuReports = new ToolStripMenuItem("Перечни");
             mnuService = new ToolStripMenuItem("Сервис");
             tabControl = new TabControl();
             tabOperative = new TabPage("Оперативные формы");
@@ -306,7 +323,7 @@ namespace VELLABEX.Nabivalka.PU6
             // 
             // menuStrip
             // 
-            menuStrip.Items.AddRange(new ToolStripItem[] { mnuForms, mnuPacks, mnuPersons, mnuService });
+            menuStrip.Items.AddRange(new ToolStripItem[] { mnuForms, mnuPacks, mnuPersons, mnuReports, mnuService });
             menuStrip.Name = "menuStrip";
             // 
             // tabOperative: filters, forms, count

@@ -16,7 +16,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL
                @"select distinct p.activityTypeCode, p.tariff
                                 from tblVELLABEXReportRow p
                                 inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID
-                                inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5
+                                inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5
                                 left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId
                                 left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode
                                 where (p.rowType <> 'DELETE') and
@@ -34,7 +34,7 @@ CASE WHEN date(r.startDate) > date(p.beginDate) THEN date(r.startDate) ELSE date
                 @"select distinct p.activityTypeCode, p.tariff
                                 from tblVELLABEXReportRow p
                                 inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID
-                                inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5
+                                inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5
                                 left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId
                                 left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode
                                 where (ifnull(p.okrbCode, -1) = ifnull(@OkrbCode, -1)) and (ifnull(p.vellabexProfessionId, -1) = ifnull(@VellabexProfessionId, -1)) and
@@ -44,10 +44,10 @@ CASE WHEN date(r.startDate) > date(p.beginDate) THEN date(r.startDate) ELSE date
         private static string _selectConclusionATC4VELLABEX = "SELECT distinct atc.vellabexActivityTypeCodeShortName, t.part1 from tblVELLABEXProfession p " +
 "inner join TBLPPSPROFESSION_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID " +
 "inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID " +
-"inner join TBLPPSACTIVITYTYPECODE atc on psm.vellabexActivityTypeCodeId = atc.PPSACTIVITYTYPECODEID " +
+"inner join tblVELLABEXActivityTypeCode atc on psm.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
 "inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
 "inner join tblTariff t on t.tariffId = at.tariffId " +
-"where atc.PPSACTIVITYTYPECODEID in (1,3,22) and " +
+"where atc.vellabexActivityTypeCodeId in (1,3,22) and " +
 "(p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
 "and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
 "and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) " +
@@ -57,10 +57,10 @@ CASE WHEN date(r.startDate) > date(p.beginDate) THEN date(r.startDate) ELSE date
         private static string _selectConclusionATC4OKRB = "SELECT distinct atc.vellabexActivityTypeCodeShortName, t.part1 from tblVELLABEXProfessionOKRB p " +
 "inner join TBLPROFESSIONOKRB_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID " +
 "inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID " +
-"inner join TBLPPSACTIVITYTYPECODE atc on psm.ActivityTypeCode = atc.PPSACTIVITYTYPECODEShortName " +
+"inner join tblVELLABEXActivityTypeCode atc on psm.ActivityTypeCode = atc.vellabexActivityTypeCodeShortName " +
 "inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
 "inner join tblTariff t on t.tariffId = at.tariffId " +
-"where atc.PPSACTIVITYTYPECODEID in (1,3,22) and " +
+"where atc.vellabexActivityTypeCodeId in (1,3,22) and " +
 "(p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
 "and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
 "and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) " +

@@ -19,7 +19,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL {
             "                                detail.PROFESSIONDETAILCODE, detail.PROFESSIONDETAILTYPECODE, detail.PROFESSIONDETAILTYPE \r\n" +
             "                                from tblVELLABEXReportRow p\r\n" +
             "                                inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID\r\n" +
-            "                                inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5\r\n" +
+            "                                inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5\r\n" +
             "                                left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId\r\n" +
             "                                left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode\r\n" +
             "                                where (p.rowType <> 'DELETE') and\r\n" +
@@ -39,18 +39,18 @@ namespace VELLABEX.Nabivalka.PU6.DAL {
             "                                detail.PROFESSIONDETAILCODE, detail.PROFESSIONDETAILTYPECODE, detail.PROFESSIONDETAILTYPE \r\n" +
             "                                from tblVELLABEXReportRow p\r\n" +
             "                                inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID\r\n" +
-            "                                inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5\r\n" +
+            "                                inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5\r\n" +
             "                                left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId\r\n" +
             "                                left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode";
 
         private static string _selectByConclusionVELLABEX =
-            "SELECT distinct p.professionId, p.OKRBCODE, p.SUBCODE, p.OKRBNAME, p.PPSNAME, p.BEGINDATE, p.RECEXPIREDATE, " +
+            "SELECT distinct p.professionId, p.OKRBCODE, p.SUBCODE, p.OKRBNAME, p.vellabexName, p.BEGINDATE, p.RECEXPIREDATE, " +
             "p.ACTIVITYTYPECODE_BYUSE, 0 as isOKRB from tblVELLABEXProfession p " +
             "inner join TBLPPSPROFESSION_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID " +
             "inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID " +
-            "inner join TBLPPSACTIVITYTYPECODE atc on psm.vellabexActivityTypeCodeId = atc.PPSACTIVITYTYPECODEID " +
+            "inner join tblVELLABEXActivityTypeCode atc on psm.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
             "inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
-            "inner join tblTariff t on t.tariffId = at.tariffId where atc.PPSACTIVITYTYPECODEID in (1,3,22) " +
+            "inner join tblTariff t on t.tariffId = at.tariffId where atc.vellabexActivityTypeCodeId in (1,3,22) " +
             "and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
             "and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
             "and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) " +
@@ -61,9 +61,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL {
             "0 as ACTIVITYTYPECODE_BYUSE, 1 as isOKRB from tblVELLABEXProfessionOKRB p " +
             "inner join TBLPROFESSIONOKRB_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID " +
             "inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKCode = psm.SPECIALMARKCode " +
-            "inner join TBLPPSACTIVITYTYPECODE atc on psm.ActivityTypeCode = atc.PPSACTIVITYTYPECODESHORTNAME " +
+            "inner join tblVELLABEXActivityTypeCode atc on psm.ActivityTypeCode = atc.vellabexActivityTypeCodeShortName " +
             "inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId " +
-            "inner join tblTariff t on t.tariffId = at.tariffId where atc.PPSACTIVITYTYPECODEID in (1,3,22) " +
+            "inner join tblTariff t on t.tariffId = at.tariffId where atc.vellabexActivityTypeCodeId in (1,3,22) " +
             "and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
             "and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) " +
             "and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) " +

@@ -191,7 +191,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL
 		private static string _selectActualSpecialMarkCommandText = @"select distinct p.specialMark, p.specialMark2
                                 from tblVELLABEXReportRow p
                                 inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID
-								inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5
+								inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5
 								left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId
 								left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode
 								where (p.rowType <> 'DELETE') and
@@ -208,7 +208,7 @@ CASE WHEN date(r.startDate) > date(p.beginDate) THEN date(r.startDate) ELSE date
 		private static string _selectActualSpecialMarkForRejectionFormCommandText = @"select distinct p.specialMark, p.specialMark2
                                 from tblVELLABEXReportRow p
                                 inner join tblVELLABEXReport r on r.vellabexReportID = p.vellabexReportID
-								inner join tblppsreply reply on reply.ppsreportid = r.ppsreportid and reply.ppsstatus = 5
+								inner join tblVELLABEXReply reply on reply.vellabexReportId = r.vellabexReportId and reply.vellabexStatus = 5
 								left join tblprofessiondetail detail on detail.professionDetailId = p.professionDetailId
 								left join tblcomplexdoctor complex on complex.complexdoctorcode = p.complexdoctorcode
 								where 
@@ -220,13 +220,13 @@ CASE WHEN date(r.startDate) > date(p.beginDate) THEN date(r.startDate) ELSE date
 		/// Получение действующих спец.отметок для ПНДЗ
 		/// </summary>
 		private static string _selectConclusionSpMarksVELLABEX =
-			@"SELECT distinct sm.specialMarkCode, case when atc.PPSACTIVITYTYPECODEID = 22 then '2/1/-/-/2/-/-' end as specialMarkCode2 from tblVELLABEXProfession p inner join TBLPPSPROFESSION_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID inner join TBLPPSACTIVITYTYPECODE atc on psm.vellabexActivityTypeCodeId = atc.PPSACTIVITYTYPECODEID inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId inner join tblTariff t on t.tariffId = at.tariffId where atc.PPSACTIVITYTYPECODEID in (1,3,22) and psm.specialMarkId not in (634)and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (psm.BEGINDATE <= @lastDayOfQuarter and ifnull(psm.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) and p.professionId = @profId order by sm.SPECIALMARKCODE";
+			@"SELECT distinct sm.specialMarkCode, case when atc.vellabexActivityTypeCodeId = 22 then '2/1/-/-/2/-/-' end as specialMarkCode2 from tblVELLABEXProfession p inner join TBLPPSPROFESSION_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID inner join tblVELLABEXActivityTypeCode atc on psm.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId inner join tblTariff t on t.tariffId = at.tariffId where atc.vellabexActivityTypeCodeId in (1,3,22) and psm.specialMarkId not in (634)and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (psm.BEGINDATE <= @lastDayOfQuarter and ifnull(psm.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) and p.professionId = @profId order by sm.SPECIALMARKCODE";
 
 		/// <summary>
 		/// Получение действующих спец.отметок для ОКРБ 
 		/// </summary>
 		private static string _selectConclusionSpMarksOKRB =
-			@"SELECT distinct sm.specialMarkCode from tblVELLABEXProfessionOKRB p inner join TBLPROFESSIONOKRB_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID inner join TBLPPSACTIVITYTYPECODE atc on psm.ActivityTypeCode = atc.PPSACTIVITYTYPECODEShortName inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId inner join tblTariff t on t.tariffId = at.tariffId where atc.PPSACTIVITYTYPECODEID in (1,3,22) and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (psm.BEGINDATE <= @lastDayOfQuarter and ifnull(psm.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) and p.professionId = @profId order by sm.SPECIALMARKCODE";
+			@"SELECT distinct sm.specialMarkCode from tblVELLABEXProfessionOKRB p inner join TBLPROFESSIONOKRB_SPECIALMARK psm on p.PROFESSIONID = psm.PROFESSIONID inner join tblVELLABEXSpecialMark sm on sm.SPECIALMARKID = psm.SPECIALMARKID inner join tblVELLABEXActivityTypeCode atc on psm.ActivityTypeCode = atc.vellabexActivityTypeCodeShortName inner join tblVELLABEXActivityTypeCode_Tariff at on at.vellabexActivityTypeCodeId = atc.vellabexActivityTypeCodeId inner join tblTariff t on t.tariffId = at.tariffId where atc.vellabexActivityTypeCodeId in (1,3,22) and (p.BEGINDATE <= @lastDayOfQuarter and ifnull(p.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (sm.IMPLEMENTATIONDATE <= @lastDayOfQuarter and ifnull(sm.EXCLUSIONDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (psm.BEGINDATE <= @lastDayOfQuarter and ifnull(psm.RECEXPIREDATE, date('2999-12-31')) >= @firstDayOfQuarter) and (at.beginDate <= @lastDayOfQuarter and ifnull(at.endDate, date('2999-12-31')) >= @firstDayOfQuarter) and p.professionId = @profId order by sm.SPECIALMARKCODE";
 
 		/// <summary>
 		/// Получение спецотметки по ИД строки ведомости

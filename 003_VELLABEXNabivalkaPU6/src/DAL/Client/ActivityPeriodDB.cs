@@ -110,46 +110,46 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         {
             using (SQLiteCommand command = new SQLiteCommand(insertActivityPeriod, con,transaction))
             {
-                command.Parameters.Add(BaseDB.CreateInputParameter("@pu6AId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PU6AID",
                     DbType.Int64, (!BaseDTO.IsNullValue(activityPeriod.PU6AId)) ? (object)activityPeriod.PU6AId : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@pu6Id",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PU6ID",
                     DbType.Int64, (!BaseDTO.IsNullValue(activityPeriod.PU6Id)) ? (object)activityPeriod.PU6Id : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@pupId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PUPID",
                     DbType.Int64, (!BaseDTO.IsNullValue(activityPeriod.PUPId)) ? (object)activityPeriod.PUPId : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@payerId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PAYERID",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.PU6.PayerId)) ? (object)activityPeriod.PU6.PayerId : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@deteFrom",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@DETEFROM",
                     DbType.DateTime, (!BaseDTO.IsNullValue(activityPeriod.DateFrom)) ? (object)activityPeriod.DateFrom : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@dateTo",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@DATETO",
                     DbType.DateTime, (!BaseDTO.IsNullValue(activityPeriod.DateTo)) ? (object)activityPeriod.DateTo : DBNull.Value));
 
-                command.Parameters.Add(BaseDB.CreateInputParameter("@activityTypeCode",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@ACTIVITYTYPECODE",
                     DbType.String, (!BaseDTO.IsNullValue(activityPeriod.ActivityTypeCode)) ? (object)activityPeriod.ActivityTypeCode : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionCodeText",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONCODETEXT",
                     DbType.String, (!BaseDTO.IsNullValue(activityPeriod.ProfessionCodeText)) ? (object)activityPeriod.ProfessionCodeText : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionCode",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONCODE",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ProfessionCode)) ? (object)activityPeriod.ProfessionCode : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionSubCode",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONSUBCODE",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ProfessionSubCode)) ? (object)activityPeriod.ProfessionSubCode : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionDetailCode",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONDETAILCODE",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ProfessionDetailCode)) ? (object)activityPeriod.ProfessionDetailCode : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@complexDoctorCode",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@COMPLEXDOCTORCODE",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ComplexDoctorCode)) ? (object)activityPeriod.ComplexDoctorCode : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@IsOKRB",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@ISOKRB",
                     DbType.Int32, (activityPeriod.IsOKRB) ? 1 : 0));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@specialMark1",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@SPECIALMARK1",
                     DbType.String, (!BaseDTO.IsNullValue(activityPeriod.SpecialMark1)) ? (object)activityPeriod.SpecialMark1 : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@specialMark2",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@SPECIALMARK2",
                     DbType.String, (!BaseDTO.IsNullValue(activityPeriod.SpecialMark2)) ? (object)activityPeriod.SpecialMark2 : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@extra1",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@EXTRA1",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.Extra1)) ? (object)activityPeriod.Extra1 : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@extra2",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@EXTRA2",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.Extra2)) ? (object)activityPeriod.Extra2 : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@vellabexProfessionId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PPSPROFESSIONID",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.VELLABEXProfessionId)) ? (object)activityPeriod.VELLABEXProfessionId : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONID",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ProfessionId)) ? (object)activityPeriod.ProfessionId : DBNull.Value));
-                command.Parameters.Add(BaseDB.CreateInputParameter("@professionDetailId",
+                command.Parameters.Add(BaseDB.CreateInputParameter("@PROFESSIONDETAILID",
                     DbType.Int32, (!BaseDTO.IsNullValue(activityPeriod.ProfessionDetailId)) ? (object)activityPeriod.ProfessionDetailId : DBNull.Value));
                 command.ExecuteNonQuery();
             }

@@ -36,7 +36,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             
             using (SQLiteCommand dbCommand = new SQLiteCommand(selectCommandByPU6Id, GetConnection()))
             {
-                dbCommand.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, pu6Id));
+                dbCommand.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, pu6Id));
                 using (SQLiteDataReader dr = dbCommand.ExecuteReader())
                 {
                     while (dr.Read())

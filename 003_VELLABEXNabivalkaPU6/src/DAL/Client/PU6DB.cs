@@ -119,7 +119,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             {
                 using (SQLiteCommand isExistCommand = new SQLiteCommand(isExistPU6Command, conn, transaction))
                 {
-                    isExistCommand.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, pu6.PU6Id));
+                    isExistCommand.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, pu6.PU6Id));
                     using (SQLiteDataReader reader = isExistCommand.ExecuteReader())
                     {
                         while (reader.Read())
@@ -226,7 +226,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
 
             using (SQLiteCommand command = new SQLiteCommand(selectCommandByPU6Id, conn))
             {
-                command.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, pu6Id));
+                command.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, pu6Id));
                 using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
@@ -313,7 +313,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                 using (SQLiteCommand updateCommand = new SQLiteCommand(updateFillDateCommand, GetConnection()))
                 {
 
-                    updateCommand.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
+                    updateCommand.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
                     updateCommand.Parameters.Add(CreateInputParameter("@FillDate", DbType.DateTime, BaseDTO.IsNullValue(fillDate) ? DBNull.Value : (object)fillDate));
 
                     updateCommand.ExecuteNonQuery();
@@ -576,7 +576,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                 using (SQLiteCommand command = new SQLiteCommand(deleteCommand, conn, transaction))
                 {
                     // pu6Id
-                    command.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
+                    command.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
 
                     count = command.ExecuteNonQuery();
 
@@ -605,7 +605,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             using (SQLiteCommand command = new SQLiteCommand(deleteCommand, connection, transaction))
             {
                 // pu6Id
-                command.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
+                command.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
 
                 count = command.ExecuteNonQuery();
 
@@ -624,8 +624,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             using (SQLiteCommand sqlUpdate = new SQLiteCommand(updateSetPackCommand, conn, tx))
             {
                 // pu6PackId
-                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
-                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6PACKID", DbType.Int64, BaseDTO.IsNullValue(packId) ? DBNull.Value : (object)packId));
+                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
+                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6PackId", DbType.Int64, BaseDTO.IsNullValue(packId) ? DBNull.Value : (object)packId));
 
                 idxParam = sqlUpdate.ExecuteNonQuery();
             }
@@ -639,7 +639,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             using (SQLiteCommand sqlUpdate = new SQLiteCommand(updateSetPayerCommand, conn, tx))
             {
                 // payerId
-                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
+                sqlUpdate.Parameters.Add(CreateInputParameter("@PU6Id", DbType.Int64, BaseDTO.IsNullValue(pu6Id) ? DBNull.Value : (object)pu6Id));
                 sqlUpdate.Parameters.Add(CreateInputParameter("@payerId", DbType.Int32, BaseDTO.IsNullValue(payerId) ? DBNull.Value : (object)payerId));
 
                 idxParam = sqlUpdate.ExecuteNonQuery();
@@ -774,7 +774,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             using (SQLiteCommand command = new SQLiteCommand(updateCommand, con, transaction))
             {
                 // pu6ID
-                command.Parameters.Add(CreateInputParameter("@PU6ID", DbType.Int64, BaseDTO.IsNullValue(pu6.PU6Id) ? DBNull.Value : (object)pu6.PU6Id));
+                command.Parameters.Add(CreateInputParameter("@pu6Id", DbType.Int64, BaseDTO.IsNullValue(pu6.PU6Id) ? DBNull.Value : (object)pu6.PU6Id));
                 // pu6PackId
                 command.Parameters.Add(CreateInputParameter("@PU6PACKID", DbType.Int64, BaseDTO.IsNullValue(pu6.PU6PackId) ? DBNull.Value : (object)pu6.PU6PackId));
 
@@ -837,7 +837,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                 //professionOKRB
                 command.Parameters.Add(CreateInputParameter("@IsOKRB", DbType.Int32, pu6.IsOKRB ? 1 : 0));
                 //byConclusion
-                command.Parameters.Add(CreateInputParameter("@ByConclusion", DbType.Int32, pu6.ByConclusion ? 1 : 0));
+                command.Parameters.Add(CreateInputParameter("@byConclusion", DbType.Int32, pu6.ByConclusion ? 1 : 0));
 
                 command.ExecuteNonQuery();
             }

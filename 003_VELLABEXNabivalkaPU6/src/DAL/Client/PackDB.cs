@@ -281,7 +281,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
 
             using (SQLiteCommand com = new SQLiteCommand(deleteCommand, conn, tx))
             {
-                com.Parameters.Add(CreateInputParameter("@PU6PACKID", DbType.Int64, packId));
+                com.Parameters.Add(CreateInputParameter("@PU6PackId", DbType.Int64, packId));
                 com.ExecuteNonQuery();
             }
         }

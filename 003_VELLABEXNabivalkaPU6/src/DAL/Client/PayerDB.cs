@@ -204,9 +204,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                 command.Parameters.Add(CreateInputParameter("@payerId", DbType.Int32, payer.PayerId));
                 command.Parameters.Add(CreateInputParameter("@unp", DbType.Int32, payer.UNP));
                 command.Parameters.Add(CreateInputParameter("@cShortName", DbType.String, payer.ShortName));
-                command.Parameters.Add(CreateInputParameter("@FSZNRegDate", DbType.DateTime, BaseDTO.IsNullValue(payer.FSZNRegDate) ? BaseDTO.GetNullValue<DateTime>(payer.FSZNRegDate) : payer.FSZNRegDate));
-                command.Parameters.Add(CreateInputParameter("@CRegDate", DbType.DateTime, BaseDTO.IsNullValue(payer.GosRegDate) ? BaseDTO.GetNullValue<DateTime>(payer.GosRegDate) : payer.GosRegDate));
-                command.Parameters.Add(CreateInputParameter("@DoNotCheckRegAndLiqDates", DbType.Int32, BaseDTO.IsNullValue(payer.DoNotCheckRegAndLiqDates) ? DBNull.Value : (object) payer.DoNotCheckRegAndLiqDates));
+                command.Parameters.Add(CreateInputParameter("@FSZNREGDATE", DbType.DateTime, BaseDTO.IsNullValue(payer.FSZNRegDate) ? BaseDTO.GetNullValue<DateTime>(payer.FSZNRegDate) : payer.FSZNRegDate));
+                command.Parameters.Add(CreateInputParameter("@CREGDATE", DbType.DateTime, BaseDTO.IsNullValue(payer.GosRegDate) ? BaseDTO.GetNullValue<DateTime>(payer.GosRegDate) : payer.GosRegDate));
+                command.Parameters.Add(CreateInputParameter("@DONOTCHECKREGANDLIQDATES", DbType.Int32, BaseDTO.IsNullValue(payer.DoNotCheckRegAndLiqDates) ? DBNull.Value : (object) payer.DoNotCheckRegAndLiqDates));
                 command.Parameters.Add(CreateInputParameter("@LiqSolutionDate", DbType.DateTime, BaseDTO.IsNullValue(payer.LiqSolutionDate) ? BaseDTO.GetNullValue<DateTime>(payer.LiqSolutionDate) : payer.LiqSolutionDate));
                 command.Parameters.Add(CreateInputParameter("@CPAYERSTATECODE", DbType.Int32, BaseDTO.IsNullValue(payer.PayerStateCode) ? DBNull.Value : (object)payer.PayerStateCode));
                 return command.ExecuteNonQuery() == 1;

@@ -120,7 +120,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             using (SQLiteCommand command = new SQLiteCommand(SelectCmd + " and professionDetailTypeCode = @ProfessionDetailTypeCode " + " and professionDetailCode = @ProfessionDetailCode " + Sort, GetConnection()))
             {
                 command.Parameters.Add(CreateInputParameter("@ProfessionDetailTypeCode", DbType.Int32, professionDetailTypeCode));
-                command.Parameters.Add(CreateInputParameter("@professionDetailCode", DbType.Int32, professionDetailCode));
+                command.Parameters.Add(CreateInputParameter("@ProfessionDetailCode", DbType.Int32, professionDetailCode));
 
                 list = GetProfessionDetails(command);
             }

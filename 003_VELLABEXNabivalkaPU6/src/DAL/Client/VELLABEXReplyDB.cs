@@ -37,12 +37,12 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         {
             const string query = @"
 SELECT row.ORDERNUM, rm.MESSAGE 
-FROM TBLPPSREPLY AS reply
+FROM tblVELLABEXReply AS reply
 INNER JOIN 
-  TBLPPSREPLYMESSAGE AS rm ON reply.PPSREPLYID = rm.PPSREPLYID
+  tblVELLABEXReplyMessage AS rm ON reply.vellabexReplyId = rm.vellabexReplyId
 LEFT OUTER JOIN 
-  TBLPPSREPORTROW AS row ON row.PPSREPORTROWID = rm.PPSROWID 
-WHERE (reply.PPSREPLYID = @ReplyId)
+  tblVELLABEXReportRow AS row ON row.vellabexReportRowId = rm.vellabexRowId 
+WHERE (reply.vellabexReplyId = @ReplyId)
 ORDER BY row.orderNum";
             using (SQLiteCommand cmd = new SQLiteCommand(query, GetConnection()))
             {

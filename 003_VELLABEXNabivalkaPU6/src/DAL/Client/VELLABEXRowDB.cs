@@ -141,7 +141,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         public List<VELLABEXRowDTO> LoadAllRows(bool ascSort = true)
         {
             List<VELLABEXRowDTO> rows = new List<VELLABEXRowDTO>();
-            string query = _selectRowCommandText + " left join tblppsReply reply on reply.vellabexReportId = p.vellabexReportId " +
+            string query = _selectRowCommandText + " left join tblVELLABEXReply reply on reply.vellabexReportId = p.vellabexReportId " +
                            " where ifnull(vellabexStatus, " + Convert.ToInt32(ReplyStatusEnum.OK) + ") = " +
                            Convert.ToInt32(ReplyStatusEnum.OK);
 
