@@ -75,7 +75,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                     {
                         Messages.Add(new RuleMessage(RuleMessageType.Other,
                                                      string.Format(ValidationMessages.PU6Dict_103009.Text,
-                                                                   pu6.Year, pu6.Quarter, pu6.SpecialMark1,
+                                                                   pu6.SpecialMark1, pu6.Year, pu6.Quarter,
                                                                    pu6.ProfessionCode + (pu6.ProfessionSubCode.IsNullValue() ? "" : ("." + pu6.ProfessionSubCode))),
                                                      ValidationMessages.PU6Dict_103009.Code, pu6.Payer, pu6));
                     }
@@ -85,12 +85,6 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             if (pu6.SpecialMark2 != null)
             {
                 specialMark2 = c.SpecialMarkDB.GetSpecialMark(pu6.SpecialMark2);
-                if (specialMark2 == null)
-                {
-                    Messages.Add(new RuleMessage(RuleMessageType.Other,
-                                                 string.Format(ValidationMessages.PU6Dict_103007.Text, pu6.SpecialMark2, pu6.Year, pu6.Quarter),
-                                                 ValidationMessages.PU6Dict_103007.Code, pu6.Payer, pu6));
-                }
             }
             // запись из справочника профессий
             ProfessionDTO profession = pu6.ProfessionCode.IsNullValue()

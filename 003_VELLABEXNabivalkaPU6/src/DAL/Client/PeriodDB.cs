@@ -36,7 +36,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             {
                 while (reader.Read())
                 {
-                    result.Add(new Period(reader.GetDateTime(0), reader.GetDateTime(1)));
+                    result.Add(new Period(reader.GetDateTime(0), reader.IsDBNull(1) ? DateTime.MaxValue : reader.GetDateTime(1)));
                 }
             }
             return result;
