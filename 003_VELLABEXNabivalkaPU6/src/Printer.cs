@@ -58,11 +58,17 @@ namespace VELLABEX.Nabivalka.PU6
       var splashForm = new SplashForm();
 
       // The splash runs on its own thread, so it stays visible while OpenPDF blocks this thread,
-      // and it is closed once the call returns.
+      // and it is closed once the call returns or throws.
       splashForm.ShowSplashScreen("Формирование печатной формы");
-      var opener = new DocOpener(Program.Log);
-      opener.OpenPDF(html, pageOrientation);
-      splashForm.CloseForm();
+      try
+      {
+        var opener = new DocOpener(Program.Log);
+        opener.OpenPDF(html, pageOrientation);
+      }
+      finally
+      {
+        splashForm.CloseForm();
+      }
     }
   }
 }
