@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using VELLABEX.Nabivalka.PU6.BLL;
+using VELLABEX.Nabivalka.PU6.Printing;
 
 namespace VELLABEX.Nabivalka.PU6.Forms
 {
@@ -12,6 +13,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
     {
         private Label lblTotal;
         private DataGridView dgvErrors;
+        private TextBox tbErrorText;
         private Button btnPrint;
         private Button btnClose;
         private readonly PU6FormsChecker _checker;
@@ -23,6 +25,15 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             lblTotal.Text = string.Format("Всего форм: {0}.   Обработано: {1}.   Некорректных форм: {2}.",
                 checker.TotalCount, checker.ProcessedCount, checker.ErrorFormsCount);
             dgvErrors.DataSource = checker.Rows;
+        }
+
+        /// <summary>
+        /// Полный текст ошибок выделенной формы
+        /// </summary>
+        private void dgvErrors_SelectionChanged(object sender, EventArgs e)
+        {
+            var row = dgvErrors.CurrentRow == null ? null : dgvErrors.CurrentRow.DataBoundItem as ValidationResultPrintRow;
+            tbErrorText.Text = row == null ? string.Empty : row.ErrorText;
         }
 
         private void btnPrint_Click(object sender, EventArgs e)
@@ -42,6 +53,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
         {
             lblTotal = new Label();
             dgvErrors = new DataGridView();
+            tbErrorText = new TextBox();
             btnPrint = new Button();
             btnClose = new Button();
             var colEnsuranceNum = new DataGridViewTextBoxColumn();
@@ -75,7 +87,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             colErrorText.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             colErrorText.DataPropertyName = "ErrorText";
-            colErrorText.DefaultCellStyle.WrapMode = DataGridViewTriState.True;
             colErrorText.HeaderText = "Ошибки";
             colErrorText.Name = "colErrorText";
             // 
@@ -85,7 +96,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvErrors.AllowUserToDeleteRows = false;
             dgvErrors.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             dgvErrors.AutoGenerateColumns = false;
-            dgvErrors.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
             dgvErrors.BackgroundColor = SystemColors.Window;
             dgvErrors.Columns.AddRange(new DataGridViewColumn[] { colEnsuranceNum, colPersonName, colErrorText });
             dgvErrors.Location = new Point(12, 35);
@@ -93,7 +103,18 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvErrors.ReadOnly = true;
             dgvErrors.RowHeadersVisible = false;
             dgvErrors.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            dgvErrors.Size = new Size(760, 380);
+            dgvErrors.Size = new Size(760, 250);
+            dgvErrors.SelectionChanged += dgvErrors_SelectionChanged;
+            // 
+            // tbErrorText
+            // 
+            tbErrorText.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            tbErrorText.Location = new Point(12, 291);
+            tbErrorText.Multiline = true;
+            tbErrorText.Name = "tbErrorText";
+            tbErrorText.ReadOnly = true;
+            tbErrorText.ScrollBars = ScrollBars.Vertical;
+            tbErrorText.Size = new Size(760, 124);
             // 
             // btnPrint
             // 
@@ -119,6 +140,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             ClientSize = new Size(784, 461);
             Controls.Add(lblTotal);
             Controls.Add(dgvErrors);
+            Controls.Add(tbErrorText);
             Controls.Add(btnPrint);
             Controls.Add(btnClose);
             MinimizeBox = false;
