@@ -1,0 +1,186 @@
+/*
+ * Adds or edits one person (ЗЛ). The fields are bound to a PersonViewModel, whose errors are shown
+ * by the error provider and whose SaveEnabled drives the Save button. Save hands the person in the
+ * right alphabet to the journal's view model; the window closes with OK only when it was saved,
+ * otherwise the journal's last error (e.g. a duplicate insurance number) is shown and it stays open.
+ */
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using VELLABEX.Nabivalka.PU6.ViewModel;
+
+namespace VELLABEX.Nabivalka.PU6.Forms
+{
+    internal class PersonForm : Form
+    {
+        private readonly PersonViewModel viewModel;
+        private readonly PersonsViewModel personsViewModel;
+
+        private TableLayoutPanel tableFields;
+        private TextBox tbEnsuranceNum;
+        private TextBox tbLastName;
+        private TextBox tbFirstName;
+        private TextBox tbMiddleName;
+        private Button btnSave;
+        private Button btnCancel;
+        private ErrorProvider errorProvider;
+        private IContainer components = null;
+
+        /// <summary>
+        /// Конструктор
+        /// </summary>
+        /// <param name="viewModel">Модель редактируемого ЗЛ</param>
+        /// <param name="personsViewModel">Модель журнала ЗЛ, в который сохраняется ЗЛ</param>
+        public PersonForm(PersonViewModel viewModel, PersonsViewModel personsViewModel)
+        {
+            InitializeComponent();
+            this.viewModel = viewModel;
+            this.personsViewModel = personsViewModel;
+            Text = viewModel.PersonInRightAlphabet.IsNew() ? "Новое застрахованное лицо" : "Изменение застрахованного лица";
+
+            tbEnsuranceNum.DataBindings.Add("Text", viewModel, "EnsuranceNum", false, DataSourceUpdateMode.OnPropertyChanged);
+            tbLastName.DataBindings.Add("Text", viewModel, "LastName", false, DataSourceUpdateMode.OnPropertyChanged);
+            tbFirstName.DataBindings.Add("Text", viewModel, "FirstName", false, DataSourceUpdateMode.OnPropertyChanged);
+            tbMiddleName.DataBindings.Add("Text", viewModel, "MiddleName", false, DataSourceUpdateMode.OnPropertyChanged);
+            btnSave.DataBindings.Add("Enabled", viewModel, "SaveEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
+            errorProvider.DataSource = viewModel;
+            viewModel.PropertyChanged += viewModel_PropertyChanged;
+        }
+
+        private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            errorProvider.UpdateBinding();
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            if (personsViewModel.SavePerson(viewModel.PersonInRightAlphabet))
+            {
+                DialogResult = DialogResult.OK;
+            }
+            else
+            {
+                MessageBox.Show(this, personsViewModel.LastError, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                viewModel.PropertyChanged -= viewModel_PropertyChanged;
+                if (components != null) components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private static Label CreateLabel(string text)
+        {
+            return new Label { Text = text, AutoSize = true, Anchor = AnchorStyles.Left };
+        }
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+            tableFields = new TableLayoutPanel();
+            tbEnsuranceNum = new TextBox();
+            tbLastName = new TextBox();
+            tbFirstName = new TextBox();
+            tbMiddleName = new TextBox();
+            btnSave = new Button();
+            btnCancel = new Button();
+            errorProvider = new ErrorProvider(components);
+            ((ISupportInitialize)errorProvider).BeginInit();
+            tableFields.SuspendLayout();
+            SuspendLayout();
+            // 
+            // tableFields
+            // 
+            tableFields.ColumnCount = 2;
+            tableFields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120F));
+            tableFields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            tableFields.RowCount = 4;
+            tableFields.Location = new System.Drawing.Point(12, 12);
+            tableFields.Name = "tableFields";
+            tableFields.Size = new System.Drawing.Size(380, 116);
+            tableFields.Controls.Add(CreateLabel("Страховой номер"), 0, 0);
+            tableFields.Controls.Add(tbEnsuranceNum, 1, 0);
+            tableFields.Controls.Add(CreateLabel("Фамилия"), 0, 1);
+            tableFields.Controls.Add(tbLastName, 1, 1);
+            tableFields.Controls.Add(CreateLabel("Имя"), 0, 2);
+            tableFields.Controls.Add(tbFirstName, 1, 2);
+            tableFields.Controls.Add(CreateLabel("Отчество"), 0, 3);
+            tableFields.Controls.Add(tbMiddleName, 1, 3);
+            // 
+            // tbEnsuranceNum
+            // 
+            tbEnsuranceNum.CharacterCasing = CharacterCasing.Upper;
+            tbEnsuranceNum.MaxLength = 14;
+            tbEnsuranceNum.Name = "tbEnsuranceNum";
+            tbEnsuranceNum.Width = 130;
+            // 
+            // tbLastName
+            // 
+            tbLastName.CharacterCasing = CharacterCasing.Upper;
+            tbLastName.MaxLength = 50;
+            tbLastName.Name = "tbLastName";
+            tbLastName.Width = 220;
+            // 
+            // tbFirstName
+            // 
+            tbFirstName.CharacterCasing = CharacterCasing.Upper;
+            tbFirstName.MaxLength = 50;
+            tbFirstName.Name = "tbFirstName";
+            tbFirstName.Width = 220;
+            // 
+            // tbMiddleName
+            // 
+            tbMiddleName.CharacterCasing = CharacterCasing.Upper;
+            tbMiddleName.MaxLength = 50;
+            tbMiddleName.Name = "tbMiddleName";
+            tbMiddleName.Width = 220;
+            // 
+            // btnSave
+            // 
+            btnSave.Location = new System.Drawing.Point(226, 140);
+            btnSave.Name = "btnSave";
+            btnSave.Size = new System.Drawing.Size(80, 23);
+            btnSave.Text = "Сохранить";
+            btnSave.Click += btnSave_Click;
+            // 
+            // btnCancel
+            // 
+            btnCancel.DialogResult = DialogResult.Cancel;
+            btnCancel.Location = new System.Drawing.Point(312, 140);
+            btnCancel.Name = "btnCancel";
+            btnCancel.Size = new System.Drawing.Size(80, 23);
+            btnCancel.Text = "Отмена";
+            // 
+            // errorProvider
+            // 
+            errorProvider.BlinkStyle = ErrorBlinkStyle.NeverBlink;
+            errorProvider.ContainerControl = this;
+            // 
+            // PersonForm
+            // 
+            AcceptButton = btnSave;
+            AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
+            CancelButton = btnCancel;
+            ClientSize = new System.Drawing.Size(420, 175);
+            Controls.Add(tableFields);
+            Controls.Add(btnSave);
+            Controls.Add(btnCancel);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            Name = "PersonForm";
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterParent;
+            ((ISupportInitialize)errorProvider).EndInit();
+            tableFields.ResumeLayout(false);
+            tableFields.PerformLayout();
+            ResumeLayout(false);
+        }
+    }
+}
