@@ -66,7 +66,7 @@ namespace VELLABEX.Nabivalka.PU6.BLL
             List<PersonDTO> list = new List<PersonDTO>();
             try
             {
-                strArray = File.ReadAllLines(fullFileName, Encoding.Default);
+                strArray = File.ReadAllLines(fullFileName, Encoding.GetEncoding("windows-1251"));
             }
             catch (Exception ex)
             {
