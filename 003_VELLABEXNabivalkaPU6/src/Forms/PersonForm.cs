@@ -1,6 +1,6 @@
 /*
- * Adds or edits one person (ЗЛ). The fields are bound to a PersonViewModel, whose errors are shown
- * by the error provider and whose SaveEnabled drives the Save button. Save hands the person in the
+ * Adds or edits one person (ЗЛ). The fields are bound to a PersonViewModel, whose errors are put
+ * on the fields by the error provider and whose SaveEnabled drives the Save button. Save hands the person in the
  * right alphabet to the journal's view model; the window closes with OK only when it was saved,
  * otherwise the journal's last error (e.g. a duplicate insurance number) is shown and it stays open.
  */
@@ -16,7 +16,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
         private readonly PersonViewModel viewModel;
         private readonly PersonsViewModel personsViewModel;
 
-        private TableLayoutPanel tableFields;
         private TextBox tbEnsuranceNum;
         private TextBox tbLastName;
         private TextBox tbFirstName;
@@ -43,13 +42,25 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             tbFirstName.DataBindings.Add("Text", viewModel, "FirstName", false, DataSourceUpdateMode.OnPropertyChanged);
             tbMiddleName.DataBindings.Add("Text", viewModel, "MiddleName", false, DataSourceUpdateMode.OnPropertyChanged);
             btnSave.DataBindings.Add("Enabled", viewModel, "SaveEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
-            errorProvider.DataSource = viewModel;
             viewModel.PropertyChanged += viewModel_PropertyChanged;
         }
 
         private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            errorProvider.UpdateBinding();
+            // привязки в Mono не следят за INotifyPropertyChanged: значение перечитывается явно,
+            // кроме поля, в котором идет ввод
+            foreach (Control control in Controls)
+            {
+                foreach (Binding binding in control.DataBindings)
+                {
+                    if (binding.BindingMemberInfo.BindingField == e.PropertyName && !control.Focused) binding.ReadValue();
+                }
+            }
+            // ошибки ставятся у полей явно: ErrorProvider в Mono не читает IDataErrorInfo источника
+            foreach (TextBox textBox in new[] { tbEnsuranceNum, tbLastName, tbFirstName, tbMiddleName })
+            {
+                errorProvider.SetError(textBox, viewModel[textBox.DataBindings[0].BindingMemberInfo.BindingField]);
+            }
         }
 
         private void btnSave_Click(object sender, EventArgs e)
@@ -74,15 +85,14 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             base.Dispose(disposing);
         }
 
-        private static Label CreateLabel(string text)
+        private static Label CreateLabel(string text, int top)
         {
-            return new Label { Text = text, AutoSize = true, Anchor = AnchorStyles.Left };
+            return new Label { Text = text, AutoSize = true, Location = new System.Drawing.Point(12, top + 3) };
         }
 
         private void InitializeComponent()
         {
             components = new Container();
-            tableFields = new TableLayoutPanel();
             tbEnsuranceNum = new TextBox();
             tbLastName = new TextBox();
             tbFirstName = new TextBox();
@@ -91,31 +101,13 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             btnCancel = new Button();
             errorProvider = new ErrorProvider(components);
             ((ISupportInitialize)errorProvider).BeginInit();
-            tableFields.SuspendLayout();
             SuspendLayout();
-            // 
-            // tableFields
-            // 
-            tableFields.ColumnCount = 2;
-            tableFields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120F));
-            tableFields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            tableFields.RowCount = 4;
-            tableFields.Location = new System.Drawing.Point(12, 12);
-            tableFields.Name = "tableFields";
-            tableFields.Size = new System.Drawing.Size(380, 116);
-            tableFields.Controls.Add(CreateLabel("Страховой номер"), 0, 0);
-            tableFields.Controls.Add(tbEnsuranceNum, 1, 0);
-            tableFields.Controls.Add(CreateLabel("Фамилия"), 0, 1);
-            tableFields.Controls.Add(tbLastName, 1, 1);
-            tableFields.Controls.Add(CreateLabel("Имя"), 0, 2);
-            tableFields.Controls.Add(tbFirstName, 1, 2);
-            tableFields.Controls.Add(CreateLabel("Отчество"), 0, 3);
-            tableFields.Controls.Add(tbMiddleName, 1, 3);
             // 
             // tbEnsuranceNum
             // 
             tbEnsuranceNum.CharacterCasing = CharacterCasing.Upper;
             tbEnsuranceNum.MaxLength = 14;
+            tbEnsuranceNum.Location = new System.Drawing.Point(140, 12);
             tbEnsuranceNum.Name = "tbEnsuranceNum";
             tbEnsuranceNum.Width = 130;
             // 
@@ -123,6 +115,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             tbLastName.CharacterCasing = CharacterCasing.Upper;
             tbLastName.MaxLength = 50;
+            tbLastName.Location = new System.Drawing.Point(140, 40);
             tbLastName.Name = "tbLastName";
             tbLastName.Width = 220;
             // 
@@ -130,6 +123,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             tbFirstName.CharacterCasing = CharacterCasing.Upper;
             tbFirstName.MaxLength = 50;
+            tbFirstName.Location = new System.Drawing.Point(140, 68);
             tbFirstName.Name = "tbFirstName";
             tbFirstName.Width = 220;
             // 
@@ -137,12 +131,13 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             tbMiddleName.CharacterCasing = CharacterCasing.Upper;
             tbMiddleName.MaxLength = 50;
+            tbMiddleName.Location = new System.Drawing.Point(140, 96);
             tbMiddleName.Name = "tbMiddleName";
             tbMiddleName.Width = 220;
             // 
             // btnSave
             // 
-            btnSave.Location = new System.Drawing.Point(226, 140);
+            btnSave.Location = new System.Drawing.Point(246, 136);
             btnSave.Name = "btnSave";
             btnSave.Size = new System.Drawing.Size(80, 23);
             btnSave.Text = "Сохранить";
@@ -151,7 +146,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // btnCancel
             // 
             btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.Location = new System.Drawing.Point(312, 140);
+            btnCancel.Location = new System.Drawing.Point(332, 136);
             btnCancel.Name = "btnCancel";
             btnCancel.Size = new System.Drawing.Size(80, 23);
             btnCancel.Text = "Отмена";
@@ -168,7 +163,14 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             AutoScaleMode = AutoScaleMode.Font;
             CancelButton = btnCancel;
             ClientSize = new System.Drawing.Size(420, 175);
-            Controls.Add(tableFields);
+            Controls.Add(CreateLabel("Страховой номер", 12));
+            Controls.Add(tbEnsuranceNum);
+            Controls.Add(CreateLabel("Фамилия", 40));
+            Controls.Add(tbLastName);
+            Controls.Add(CreateLabel("Имя", 68));
+            Controls.Add(tbFirstName);
+            Controls.Add(CreateLabel("Отчество", 96));
+            Controls.Add(tbMiddleName);
             Controls.Add(btnSave);
             Controls.Add(btnCancel);
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -178,8 +180,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             ((ISupportInitialize)errorProvider).EndInit();
-            tableFields.ResumeLayout(false);
-            tableFields.PerformLayout();
             ResumeLayout(false);
         }
     }

@@ -1,9 +1,11 @@
 /*
  * The persons journal (ЗЛ): a filter by insurance number and names, the list, and commands to add,
- * edit, delete and print. In choose mode (the PU6 wizard) it also has Choose and Cancel buttons;
- * Choose or a double click on a row closes it with OK and the row in SelectedPerson.
+ * edit, delete and print, and a Close button. In choose mode (the PU6 wizard) Close reads Cancel and
+ * a Choose button is added; Choose or a double click on a row closes it with OK and the row in
+ * SelectedPerson.
  */
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
@@ -58,18 +60,32 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             btnDelete.DataBindings.Add("Enabled", viewModel, "OperationEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
             btnChoose.DataBindings.Add("Enabled", viewModel, "OperationEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
             dgvPersons.DataSource = viewModel.Persons;
+            viewModel.PropertyChanged += viewModel_PropertyChanged;
 
             btnChoose.Visible = chooseMode;
-            btnCancel.Visible = chooseMode;
+            CancelButton = btnCancel;
             if (chooseMode)
             {
                 Text = "Выбор застрахованного лица";
                 AcceptButton = btnChoose;
-                CancelButton = btnCancel;
             }
             else
             {
+                btnCancel.Text = "Закрыть";
                 AcceptButton = btnFilter;
+            }
+        }
+
+        private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // привязки в Mono не следят за INotifyPropertyChanged: значение перечитывается явно,
+            // кроме поля, в котором идет ввод
+            foreach (Control control in new Control[] { tbEnsuranceNum, tbLastName, tbFirstName, tbMiddleName, btnEdit, btnDelete, btnChoose })
+            {
+                foreach (Binding binding in control.DataBindings)
+                {
+                    if (binding.BindingMemberInfo.BindingField == e.PropertyName && !control.Focused) binding.ReadValue();
+                }
             }
         }
 
