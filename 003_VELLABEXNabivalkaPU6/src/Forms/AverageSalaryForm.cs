@@ -128,8 +128,8 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             colValue.HeaderText = "Средняя заработная плата";
             colValue.Name = "colValue";
+            colValue.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             colValue.SortMode = DataGridViewColumnSortMode.NotSortable;
-            colValue.Width = 170;
             // 
             // dgvSalaries
             // 

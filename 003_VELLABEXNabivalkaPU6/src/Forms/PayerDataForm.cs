@@ -43,11 +43,16 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             viewModel = new PayerDataViewModel();
             viewModel.NewPayerIdSaving += viewModel_NewPayerIdSaving;
             viewModel.PropertyChanged += viewModel_PropertyChanged;
-            tbPayerId.DataBindings.Add("Text", viewModel, "PayerId", false, DataSourceUpdateMode.OnPropertyChanged);
-            tbUNP.DataBindings.Add("Text", viewModel, "UNP", false, DataSourceUpdateMode.OnPropertyChanged);
-            tbPayerName.DataBindings.Add("Text", viewModel, "PayerName", false, DataSourceUpdateMode.OnPropertyChanged);
-            chbCheckRegAndLiqDates.DataBindings.Add("Checked", viewModel, "IsCheckRegAndLiqDates", false, DataSourceUpdateMode.OnPropertyChanged);
-            btnSave.DataBindings.Add("Enabled", viewModel, "SaveEnabled", false, DataSourceUpdateMode.Never);
+            tbPayerId.Text = viewModel.PayerId;
+            tbUNP.Text = viewModel.UNP;
+            tbPayerName.Text = viewModel.PayerName;
+            chbCheckRegAndLiqDates.Checked = viewModel.IsCheckRegAndLiqDates;
+            btnSave.Enabled = viewModel.SaveEnabled;
+            // поля передаются в модель при каждом изменении, чтобы ошибки и доступность сохранения были видны сразу
+            tbPayerId.TextChanged += (s, e) => viewModel.PayerId = tbPayerId.Text;
+            tbUNP.TextChanged += (s, e) => viewModel.UNP = tbUNP.Text;
+            tbPayerName.TextChanged += (s, e) => viewModel.PayerName = tbPayerName.Text;
+            chbCheckRegAndLiqDates.CheckedChanged += (s, e) => viewModel.IsCheckRegAndLiqDates = chbCheckRegAndLiqDates.Checked;
             SetDate(dtpGosRegDate, viewModel.GosRegDate);
             SetDate(dtpLiqSolutionDate, viewModel.LiqSolutionDate);
             lblConclusion.Text = "Наличие заключения: " + (viewModel.IsConclusionAvailableForPayer ? "Да" : "Нет");
@@ -73,6 +78,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             errorProvider.SetError(tbPayerId, viewModel["PayerId"]);
             errorProvider.SetError(tbUNP, viewModel["UNP"]);
             errorProvider.SetError(tbPayerName, viewModel["PayerName"]);
+            btnSave.Enabled = viewModel.SaveEnabled;
         }
 
         private void viewModel_NewPayerIdSaving(object sender, PayerDataViewModel.NewPayerIdSavingEventArgs args)
