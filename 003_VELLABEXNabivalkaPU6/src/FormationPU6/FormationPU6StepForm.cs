@@ -3,8 +3,8 @@
  * Back, Next and Cancel buttons. Clicks go through the virtual OnNext, OnBack and OnCancel
  * methods, which derived steps override to act before the matching event reaches whoever drives
  * the wizard. Bind attaches the view model to an ErrorProvider, whose marks refresh on
- * UpdateErrors and every time the window is activated. On load, the window's system menu loses its
- * last item.
+ * UpdateErrors and every time the window is activated. On load (on Windows; not under Mono), the
+ * window's system menu loses its last item.
  */
 using System;
 using System.ComponentModel;
@@ -139,7 +139,13 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         protected override void OnLoad(EventArgs e)
         {
             // Passing false returns the window's own menu for editing. Items are counted first
-            // because the position is zero-based: with 7 items, position 6 is removed.
+            // because the position is zero-based: with 7 items, position 6 is removed. Under Mono
+            // there is no user32, so the menu is left as it is.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                base.OnLoad(e);
+                return;
+            }
             IntPtr hMenu = GetSystemMenu(this.Handle, false);
             int nMenu = GetMenuItemCount(hMenu);
             RemoveMenu(hMenu, nMenu - 1, MF_BYPOSITION);
