@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
 using VELLABEX.Nabivalka.PU6.DAL.Client;
+using VELLABEX.Nabivalka.PU6.FormationPU6;
 using VELLABEX.Nabivalka.PU6.ViewModel;
 using Xunit;
 
@@ -79,7 +81,7 @@ namespace VELLABEX.Nabivalka.PU6.Tests
         }
 
         [Fact]
-        public void SettingsAreSavedAndReadBack()
+        public void SettingsAreSavedReadBackAndGiveANewFormItsDefaults()
         {
             using (new TestDatabase())
             {
@@ -89,8 +91,11 @@ namespace VELLABEX.Nabivalka.PU6.Tests
 
                 PU6ParamsDTO settings = settingsDB.GetSettings();
                 Assert.Equal("Иванов И.И. 80171234567", settings.ChiefFIO + " " + settings.Phone);
-                Assert.Equal(new[] { 2025, 3 }, new[] { settings.DefaultYear, settings.DefaultQuarter });
-                Assert.Equal(PU6Type.Correction, settings.DefaultPU6Type);
+                var manager = new FormationPU6FormManager(ChangeType.Add, null);
+                var newForm = (EditPU6ViewModel)typeof(FormationPU6FormManager)
+                    .GetField("viewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                Assert.Equal(new[] { 2025, 3 }, new[] { newForm.Year, newForm.Quarter });
+                Assert.Equal(PU6Type.Correction, newForm.PU6Type);
 
                 Assert.True(settingsDB.Save(new PU6ParamsDTO()));
                 settings = settingsDB.GetSettings();
