@@ -1,7 +1,7 @@
 /*
  * Shows an UpdateProgressForm on a separate background STA thread with its own message loop, so
- * the form keeps painting while the caller's thread is busy. CloseForm closes it through Invoke on
- * that form's thread.
+ * the form keeps painting while the caller's thread is busy. CloseForm waits until the form is shown,
+ * then closes it through Invoke on that form's thread.
  */
 using System.Threading;
 using System.Windows.Forms;
@@ -14,6 +14,7 @@ namespace VELLABEX.Nabivalka.PU6
     private delegate void CloseDelegate();
     private string _splashScreenText;
     private UpdateProgressForm _splashForm;
+    private readonly ManualResetEvent _shown = new ManualResetEvent(false);
 
     public void ShowSplashScreen(string text)
     {
@@ -31,11 +32,13 @@ namespace VELLABEX.Nabivalka.PU6
     private void ShowForm()
     {
       _splashForm = new UpdateProgressForm(_splashScreenText);
+      _splashForm.Shown += (sender, e) => _shown.Set();
       Application.Run(_splashForm);
     }
 
     public void CloseForm()
     {
+      _shown.WaitOne();
       _splashForm.Invoke(new CloseDelegate(CloseFormInternal));
     }
 

@@ -76,11 +76,11 @@ namespace VELLABEX.Nabivalka.PU6.BLL
 				"TBLPU6ActivityPeriod",
 				"TBLPU6Contribution",
 				"TBLPU6Person",
-				"TBLPPSReply",
-				"TBLPPSReplyMessage",
-				"TBLPPSReport",
-				"TBLPPSReportRow",
-				"TBLPPSReportAddition"
+				"tblVELLABEXReply",
+				"tblVELLABEXReplyMessage",
+				"tblVELLABEXReport",
+				"tblVELLABEXReportRow",
+				"tblVELLABEXReportAddition"
 			};
 
 			//если мы обновляемся с версии <4, то не делаем обновление таблицы

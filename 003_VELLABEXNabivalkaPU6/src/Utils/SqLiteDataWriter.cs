@@ -170,8 +170,8 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             private void WriteTblVELLABEXReport(List<TBLPPSREPORT> vellabexReportData)
             {
                 SQLiteCommand insertSQL = new SQLiteCommand(@"insert into 
-                    tblVELLABEXReport (PPSREPORTID, PAYERID, PPSREPORTFORMDATE, FILENUM, PPSPAYERREPORTFILEID, REPORTTYPE, 
-                    XMLVERSION, PAYERDOCNUM, STARTDATE, PPSREPORTNUM, ISCLOSED, PAYERDOCTYPEID, PAYERDOCDATE, PPSREPORTUNLOADDATE)
+                    tblVELLABEXReport (VELLABEXREPORTID, PAYERID, VELLABEXREPORTFORMDATE, FILENUM, VELLABEXPAYERREPORTFILEID, REPORTTYPE, 
+                    XMLVERSION, PAYERDOCNUM, STARTDATE, VELLABEXREPORTNUM, ISCLOSED, PAYERDOCTYPEID, PAYERDOCDATE, VELLABEXREPORTUNLOADDATE)
                 VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?)", _dbConnection);
                 foreach (TBLPPSREPORT vellabexReport in vellabexReportData)
                 {
@@ -197,9 +197,9 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             private void WriteTblVELLABEXReportRow(List<TBLPPSREPORTROW> vellabexReportRowData)
             {
                 SQLiteCommand insertSQL = new SQLiteCommand(@"insert into 
-                    tblVELLABEXReportRow (PPSREPORTROWID, ORDERNUM, REASON, OKRBCODE, PAYERSUBDIVISION, SPECIALMARK, ACTIVITYTYPECODE, 
-                    tariff, PPSPROFESSIONID, PROFESSIONID, PROFESSIONDETAILID, PPSREPORTID, PPSPROFESSIONNAME, PPSREPORTNUM, 
-                    PPSREPORTROWNUM, PAYERID, REASONID, SUBDIVISIONCODE, SUBCODE, SPECIALMARK2, WORKPLACESAMOUNT, BEGINDATE, ENDDATE, ROWTYPE, 
+                    tblVELLABEXReportRow (VELLABEXREPORTROWID, ORDERNUM, REASON, OKRBCODE, PAYERSUBDIVISION, SPECIALMARK, ACTIVITYTYPECODE, 
+                    tariff, VELLABEXPROFESSIONID, PROFESSIONID, PROFESSIONDETAILID, VELLABEXREPORTID, VELLABEXPROFESSIONNAME, VELLABEXREPORTNUM, 
+                    VELLABEXREPORTROWNUM, PAYERID, REASONID, SUBDIVISIONCODE, SUBCODE, SPECIALMARK2, WORKPLACESAMOUNT, BEGINDATE, ENDDATE, ROWTYPE, 
                     CANCELDATE, PARENTID, DELETEDBYROW, COMPLEXDOCTORCODE, isProfessionByUse, DeletedByReportNum, payerSubdivisionId,
                     isOKRBProfession, CertificationOrderDate, CertificationOrderNum)
                 VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)", _dbConnection);
@@ -247,7 +247,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             private void WriteTblVELLABEXReply(List<TblVELLABEXReply> vellabexReplyData)
             {
                 SQLiteCommand insertSQL = new SQLiteCommand(@"insert into 
-                tblVELLABEXReply (PPSREPLYID, PPSREPORTID, PPSSTATUS, PAYERID, FORMDATE)
+                tblVELLABEXReply (VELLABEXREPLYID, VELLABEXREPORTID, VELLABEXSTATUS, PAYERID, FORMDATE)
                 VALUES (?,?,?,?,?)", _dbConnection);
                 foreach (TblVELLABEXReply vellabexReply in vellabexReplyData)
                 {
@@ -264,7 +264,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             private void WriteTblVELLABEXReplyMessage(List<TBLPPSREPLYMESSAGE> vellabexReplyMessageData)
             {
                 SQLiteCommand insertSQL = new SQLiteCommand(@"insert into 
-                tblVELLABEXReplyMessage (PPSREPLYID, PPSROWID, MESSAGE)
+                tblVELLABEXReplyMessage (VELLABEXREPLYID, VELLABEXROWID, MESSAGE)
                 VALUES (?,?,?)", _dbConnection);
                 foreach (TBLPPSREPLYMESSAGE vellabexReplyMessage in vellabexReplyMessageData)
                 {
@@ -513,9 +513,9 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             private void UpdateIsOkrbFlagInPU6()
             {
                 SQLiteCommand cmd = _dbConnection.CreateCommand();
-                cmd.CommandText = @"update tblPU6 set isOkrb = 1 where vellabexProfessionId is null;";
+                cmd.CommandText = @"update tblPU6 set isOkrb = 1 where PPSProfessionId is null;";
                 cmd.ExecuteNonQuery();
-                cmd.CommandText = @"update tblPU6 set isOkrb = 0 where vellabexProfessionId is not null;";
+                cmd.CommandText = @"update tblPU6 set isOkrb = 0 where PPSProfessionId is not null;";
                 cmd.ExecuteNonQuery();
             }
 

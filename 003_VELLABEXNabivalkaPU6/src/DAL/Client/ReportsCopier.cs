@@ -155,14 +155,11 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                         var tablesToUpdate = new List<string>
                         {
                             "TBLCOMPLEXDOCTOR", 
-                            "TBLORGSUBTYPE", 
-                            "TBLPPSACTIVITYTYPECODE", 
-                            "TBLPPSORGSTATUS",
-                            "TBLPPSProfession", 
+                            "TBLVELLABEXACTIVITYTYPECODE", 
+                            "TBLVELLABEXProfession", 
                             "TBLPROFESSIONDETAIL", 
                             "TBLTARIFF", 
-                            "TBLPPSACTIVITYTYPECODE_TARIFF",
-                            "TBLPPSTOOKRB2017",
+                            "TBLVELLABEXACTIVITYTYPECODE_TARIFF",
                         };
                         
                         refresher.UpdateTables(tablesToUpdate, reportsConn, thisConn);
@@ -171,8 +168,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                         // без переноса локальных полей из целевой таблицы.
                         var tables2ToUpdate = new List<string>
                         {
-                            "TBLPPSPROFESSIONOKRB", 
-                            "TBLPPSSPECIALMARK",
+                            "TBLVELLABEXPROFESSIONOKRB", 
+                            "TBLVELLABEXSPECIALMARK",
                         };
                         
                         refresher.UpdateTablesWithOnlySourceColumns(tables2ToUpdate, reportsConn, thisConn);
@@ -300,9 +297,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             if (IsReportsVersionBefore_2_3(reportsConnection))
             {
                 string selectCmdWithoutOKRBFields = 
-                    "SELECT rr.PPSREPORTROWID, rr.ORDERNUM, rr.REASON, rr.OKRBCODE, rr.PAYERSUBDIVISION, rr.SPECIALMARK, " +
-                    "rr.ACTIVITYTYPECODE, rr.TARIFF, rr.PPSPROFESSIONID, rr.PROFESSIONID, rr.PROFESSIONDETAILID, rr.PPSREPORTID, " +
-                    "rr.PPSPROFESSIONNAME, rr.PPSREPORTNUM, rr.PPSREPORTROWNUM, rr.PAYERID, rr.REASONID, rr.SUBDIVISIONCODE, " +
+                    "SELECT rr.VELLABEXREPORTROWID, rr.ORDERNUM, rr.REASON, rr.OKRBCODE, rr.PAYERSUBDIVISION, rr.SPECIALMARK, " +
+                    "rr.ACTIVITYTYPECODE, rr.TARIFF, rr.VELLABEXPROFESSIONID, rr.PROFESSIONID, rr.PROFESSIONDETAILID, rr.VELLABEXREPORTID, " +
+                    "rr.VELLABEXPROFESSIONNAME, rr.VELLABEXREPORTNUM, rr.VELLABEXREPORTROWNUM, rr.PAYERID, rr.REASONID, rr.SUBDIVISIONCODE, " +
                     "rr.SUBCODE, rr.SPECIALMARK2, rr.WORKPLACESAMOUNT, rr.BEGINDATE, rr.ENDDATE, rr.ROWTYPE, rr.CANCELDATE, " +
                     "rr.PARENTID, rr.DELETEDBYROW, rr.COMPLEXDOCTORCODE, rr.ISPROFESSIONBYUSE, rr.DELETEDBYREPORTNUM, " +
                     "rr.PAYERSUBDIVISIONID, rr.ISOKRBPROFESSION " +

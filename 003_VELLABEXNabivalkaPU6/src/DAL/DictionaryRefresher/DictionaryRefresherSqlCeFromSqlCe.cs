@@ -105,7 +105,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
         private static void UpdateTable(string tableName, SQLiteConnection sourceConnection, SQLiteConnection targetConnection,
             SQLiteTransaction targetTransaction)
         {
-            if (tableName.ToUpper() == "TBLPPSREPORTROW" && IsOutdatedVersionWhenComparedTo("3.1"))
+            if (tableName.ToUpper() == "TBLVELLABEXREPORTROW" && IsOutdatedVersionWhenComparedTo("3.1"))
             {
                 PerformCustomCopyingProcess(sourceConnection, targetConnection, targetTransaction);
             }
@@ -165,13 +165,13 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
         private static void PerformCustomCopyingProcess(SQLiteConnection sourceConnection,
             SQLiteConnection targetConnection, SQLiteTransaction targetTransaction)
         {
-            var deleteCommandText = "DELETE FROM TBLPPSREPORTROW";
+            var deleteCommandText = "DELETE FROM TBLVELLABEXREPORTROW";
             using (SQLiteCommand delCommandTbl = new SQLiteCommand(deleteCommandText, targetConnection, targetTransaction))
             {
                 delCommandTbl.ExecuteNonQuery();
             }
 
-            var commandText = @"SELECT PPSREPORTROWID,
+            var commandText = @"SELECT VELLABEXREPORTROWID,
                                     ORDERNUM,
                                     REASON,
                                     OKRBCODE,
@@ -179,13 +179,13 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
                                     SPECIALMARK,
                                     ACTIVITYTYPECODE,
                                     TARIFF,
-                                    PPSPROFESSIONID,
+                                    VELLABEXPROFESSIONID,
                                     PROFESSIONID,
                                     PROFESSIONDETAILID,
-                                    PPSREPORTID,
-                                    PPSPROFESSIONNAME,
-	                                PPSREPORTNUM,
-	                                PPSREPORTROWNUM,
+                                    VELLABEXREPORTID,
+                                    VELLABEXPROFESSIONNAME,
+	                                VELLABEXREPORTNUM,
+	                                VELLABEXREPORTROWNUM,
 	                                PAYERID,
 	                                REASONID,
 	                                SUBDIVISIONCODE,
@@ -203,7 +203,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
 	                                DELETEDBYREPORTNUM,
 	                                PAYERSUBDIVISIONID,
 	                                ISOKRBPROFESSION
-                                FROM TBLPPSREPORTROW";
+                                FROM TBLVELLABEXREPORTROW";
 
             using (SQLiteCommand sqlCommandSelectSource = new SQLiteCommand(commandText, sourceConnection))
             using (SQLiteCommand sqlCommandSelectTarget = new SQLiteCommand(commandText, targetConnection, targetTransaction))
@@ -221,7 +221,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
 
         private static void PrepareTbPU6PackTable(SQLiteConnection sourceConnection, SQLiteConnection targetConnection, SQLiteTransaction targetTransaction)
         {
-            var command = @"SELECT column_name FROM INFORMATION_SCHEMA.COLUMNS WHERE Upper(TABLE_NAME) = 'TBLPU6PACK'";
+            var command = @"SELECT name FROM pragma_table_info('tblPU6Pack')";
             List<string> sourceColumns = new List<string>();
             List<string> targetColumns = new List<string>();
             using (SQLiteCommand sourceCommand = new SQLiteCommand(command, sourceConnection))
