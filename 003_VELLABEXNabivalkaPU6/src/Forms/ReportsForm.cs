@@ -186,7 +186,9 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // splitContainer
             // 
             splitContainer.Dock = DockStyle.Fill;
+            splitContainer.FixedPanel = FixedPanel.Panel1;
             splitContainer.Orientation = Orientation.Horizontal;
+            splitContainer.Size = new Size(1100, 530);
             splitContainer.Panel1.Controls.Add(dgvReports);
             splitContainer.Panel2.Controls.Add(dgvRows);
             // 
