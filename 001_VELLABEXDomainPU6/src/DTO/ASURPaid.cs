@@ -97,7 +97,7 @@ namespace VELLABEX.Domain.PU6.DTO
 
         public bool IsNew()
         {
-            return Id == 0;
+            return Id == 0 || IsNullValue(Id);
         }
 
         /// <summary>
