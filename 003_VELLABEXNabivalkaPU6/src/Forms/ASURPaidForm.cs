@@ -123,7 +123,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             panelEdit.Controls.Add(new Label { Text = caption, AutoSize = true, Location = new System.Drawing.Point(x, y + 3) });
             var field = new NumericUpDown
             {
-                Location = new System.Drawing.Point(x + 150, y),
+                Location = new System.Drawing.Point(x + 170, y),
                 Maximum = maximum,
                 DecimalPlaces = decimalPlaces,
                 ThousandsSeparator = decimalPlaces > 0,
@@ -163,15 +163,15 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvTransfers.SelectionChanged += dgvTransfers_SelectionChanged;
             panelEdit.Dock = DockStyle.Bottom;
             panelEdit.Name = "panelEdit";
-            panelEdit.Size = new System.Drawing.Size(760, 120);
+            panelEdit.Size = new System.Drawing.Size(820, 120);
             nudYear = AddField("Год", 12, 10, 2100, 0, 70);
             nudYear.Minimum = 2000;
             nudQuarter = AddField("Квартал", 12, 36, 4, 0, 70);
             nudQuarter.Minimum = 1;
             nudPayedYear = AddField("Оплачено за пред. периоды", 12, 62, 999999999999m, 2, 130);
-            nudMonth1 = AddField("Первый месяц", 330, 10, 999999999999m, 2, 130);
-            nudMonth2 = AddField("Второй месяц", 330, 36, 999999999999m, 2, 130);
-            nudMonth3 = AddField("Третий месяц", 330, 62, 999999999999m, 2, 130);
+            nudMonth1 = AddField("Первый месяц", 360, 10, 999999999999m, 2, 130);
+            nudMonth2 = AddField("Второй месяц", 360, 36, 999999999999m, 2, 130);
+            nudMonth3 = AddField("Третий месяц", 360, 62, 999999999999m, 2, 130);
             btnAdd.Location = new System.Drawing.Point(12, 90);
             btnAdd.Name = "btnAdd";
             btnAdd.Size = new System.Drawing.Size(90, 23);
@@ -189,7 +189,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             btnDelete.Click += btnDelete_Click;
             btnClose.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             btnClose.DialogResult = DialogResult.Cancel;
-            btnClose.Location = new System.Drawing.Point(673, 90);
+            btnClose.Location = new System.Drawing.Point(733, 90);
             btnClose.Name = "btnClose";
             btnClose.Size = new System.Drawing.Size(75, 23);
             btnClose.Text = "Закрыть";
@@ -198,7 +198,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             panelEdit.Controls.Add(btnDelete);
             panelEdit.Controls.Add(btnClose);
             CancelButton = btnClose;
-            ClientSize = new System.Drawing.Size(760, 360);
+            ClientSize = new System.Drawing.Size(820, 360);
             Controls.Add(dgvTransfers);
             Controls.Add(panelEdit);
             MinimizeBox = false;
