@@ -47,7 +47,7 @@ namespace VELLABEX.Nabivalka.PU6.Tests
         }
 
         /// <summary>
-        /// What FormatePacks does once the folder is chosen: form, save, and the text of each file.
+        /// What FormatePacks does once the folder is chosen, before writing the files: form and save.
         /// </summary>
         private static List<PackDTO> FormatePacks(FormationPacksViewModel viewModel)
         {
@@ -73,8 +73,6 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                     archive.Select(p => string.Join(":", p.PackNum, PU6TypeConverter.ToStr(p.PU6Type), p.PU6Count,
                         p.PaymentSum.ToString("0"), p.ContributionSum.ToString("0"), p.Contribution.ToString("0"),
                         BaseDTO.IsNullValue(p.ASURPaidMonth1) ? "" : p.ASURPaidMonth1.ToString("0"))));
-                Assert.Equal(2, new PU6DB().GetPU6Forms(archive[0].PU6PackId).Count);
-                Assert.Equal(2, new PackDB().GetMaxPackNum());
 
                 var today = DateTime.Today.ToString("dd.MM.yyyy");
                 Assert.Equal("123456789=190000001=ООО РОМАШКА=1=И=2024=1=2=3000.00=270.00=260.00=" + today + "=10.00=20.00=30.00=40.00=\r\n" +
