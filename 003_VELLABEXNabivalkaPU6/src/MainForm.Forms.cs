@@ -25,6 +25,11 @@ namespace VELLABEX.Nabivalka.PU6
         /// </summary>
         private readonly Dictionary<long, List<RuleMessage>> invalidForms = new Dictionary<long, List<RuleMessage>>();
 
+        /// <summary>
+        /// Результат сохранения формы в последнем запуске мастера
+        /// </summary>
+        private PU6ChangeEventArgs savedForm;
+
         partial void InitFormCommands()
         {
             mnuForms.DropDownItems.Add(new ToolStripMenuItem("Добавить форму...", null, mnuAddForm_Click) { ShortcutKeys = Keys.Control | Keys.N });
@@ -138,7 +143,12 @@ namespace VELLABEX.Nabivalka.PU6
                 EditPU6ViewModel viewModel = form == null ? null : new EditPU6ViewModel(new PU6DB().GetPU6Form(form.PU6Id));
                 FormationPU6FormManager manager = new FormationPU6FormManager(changeType, viewModel);
                 manager.FinishCreatingForm += FormationManager_FinishCreatingForm;
+                savedForm = null;
                 manager.Create();
+                if (savedForm != null)
+                {
+                    ShowSavedForm(savedForm);
+                }
             }
             catch (Exception ex)
             {
@@ -147,7 +157,7 @@ namespace VELLABEX.Nabivalka.PU6
         }
 
         /// <summary>
-        /// Форма сохранена: запоминается результат ее проверки, список обновляется и форма в нем выделяется
+        /// Форма сохранена: запоминается результат ее проверки; список обновляется, когда мастер закрыт
         /// </summary>
         private void FormationManager_FinishCreatingForm(object sender, PU6ChangeEventArgs e)
         {
@@ -159,6 +169,14 @@ namespace VELLABEX.Nabivalka.PU6
             {
                 invalidForms[e.PU6Id] = e.ErrorMessages;
             }
+            savedForm = e;
+        }
+
+        /// <summary>
+        /// Обновить список (после добавления - и фильтры) и выделить в нем сохраненную форму
+        /// </summary>
+        private void ShowSavedForm(PU6ChangeEventArgs e)
+        {
             if (e.ChangeType == ChangeType.Add)
             {
                 RefreshAll();

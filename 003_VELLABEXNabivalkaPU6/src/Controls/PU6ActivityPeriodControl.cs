@@ -9,6 +9,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using VELLABEX.Nabivalka.PU6.ViewModel;
 
@@ -74,6 +75,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         public void Bind(PU6ViewModel viewModel)
         {
             this.viewModel = viewModel;
+            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             activityTypeCodeColumn.DataSource = viewModel.ChoosedActivityTypeCodes;
             dgvPeriods.DataSource = viewModel.ActivityPeriods;
             tbExtra21Sum.DataBindings.Add("Text", viewModel, "Extra21Sum", true, DataSourceUpdateMode.Never);
@@ -107,7 +109,9 @@ namespace VELLABEX.Nabivalka.PU6.Controls
                     }
                 }
             }
-            lblErrors.Text = viewModel is EditPU6ViewModel editViewModel ? editViewModel.GetActivityPeriodsError() : string.Empty;
+            lblErrors.Text = viewModel is EditPU6ViewModel editViewModel
+                ? string.Join(Environment.NewLine, editViewModel.GetActivityPeriodsError().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Distinct())
+                : string.Empty;
         }
 
         private void ActivityPeriods_ListChanged(object sender, ListChangedEventArgs e)

@@ -75,6 +75,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         public void Bind(PU6ViewModel viewModel)
         {
             this.viewModel = viewModel;
+            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             chkConclusion.Visible = viewModel.IsConclusionAvailableForPayer;
             btnChooseProfession.Visible = viewModel.IsConclusionAvailableForPayer;
             chkConclusion.DataBindings.Add("Checked", viewModel, "IsFormByConclusion", false, DataSourceUpdateMode.OnPropertyChanged);
@@ -219,8 +220,9 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         }
 
         /// <summary>
-        /// Captions sit at x 23 and fields at x 183, one row every 26 pixels, as in the read-only twin;
-        /// the phone sits right of the fill date and the name uses three boxes at 183, 320 and 451.
+        /// Captions sit at x 23 and fields at x 183, one row about every 26 pixels, as in the read-only
+        /// twin but from the top, with the conclusion flag right of the period and the phone right of the
+        /// fill date; the name uses three boxes at 183, 320 and 451.
         /// </summary>
         private void InitializeComponent()
         {
@@ -257,7 +259,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // chkConclusion
             // 
             chkConclusion.AutoSize = true;
-            chkConclusion.Location = new Point(26, 12);
+            chkConclusion.Location = new Point(420, 11);
             chkConclusion.Name = "chkConclusion";
             chkConclusion.Size = new Size(150, 17);
             chkConclusion.TabIndex = 0;
@@ -267,14 +269,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblPeriod
             // 
             lblPeriod.AutoSize = true;
-            lblPeriod.Location = new Point(23, 40);
+            lblPeriod.Location = new Point(23, 12);
             lblPeriod.Name = "lblPeriod";
             lblPeriod.Text = "Период";
             // 
             // cbYear
             // 
             cbYear.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbYear.Location = new Point(183, 37);
+            cbYear.Location = new Point(183, 9);
             cbYear.Name = "cbYear";
             cbYear.Size = new Size(100, 21);
             cbYear.TabIndex = 1;
@@ -282,7 +284,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // cbQuarter
             // 
             cbQuarter.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbQuarter.Location = new Point(289, 37);
+            cbQuarter.Location = new Point(289, 9);
             cbQuarter.Name = "cbQuarter";
             cbQuarter.Size = new Size(100, 21);
             cbQuarter.TabIndex = 2;
@@ -290,14 +292,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblTypeForm
             // 
             lblTypeForm.AutoSize = true;
-            lblTypeForm.Location = new Point(23, 66);
+            lblTypeForm.Location = new Point(23, 38);
             lblTypeForm.Name = "lblTypeForm";
             lblTypeForm.Text = "Тип формы";
             // 
             // cbPU6Type
             // 
             cbPU6Type.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbPU6Type.Location = new Point(183, 63);
+            cbPU6Type.Location = new Point(183, 35);
             cbPU6Type.Name = "cbPU6Type";
             cbPU6Type.Size = new Size(262, 21);
             cbPU6Type.TabIndex = 3;
@@ -305,14 +307,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblFillDate
             // 
             lblFillDate.AutoSize = true;
-            lblFillDate.Location = new Point(23, 93);
+            lblFillDate.Location = new Point(23, 64);
             lblFillDate.Name = "lblFillDate";
             lblFillDate.Text = "Дата заполнения";
             // 
             // dtpFillDate
             // 
             dtpFillDate.Format = DateTimePickerFormat.Short;
-            dtpFillDate.Location = new Point(183, 90);
+            dtpFillDate.Location = new Point(183, 61);
             dtpFillDate.Name = "dtpFillDate";
             dtpFillDate.Size = new Size(120, 20);
             dtpFillDate.TabIndex = 4;
@@ -320,13 +322,13 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblPhone
             // 
             lblPhone.AutoSize = true;
-            lblPhone.Location = new Point(360, 93);
+            lblPhone.Location = new Point(360, 64);
             lblPhone.Name = "lblPhone";
             lblPhone.Text = "Телефон";
             // 
             // tbPhone
             // 
-            tbPhone.Location = new Point(420, 90);
+            tbPhone.Location = new Point(420, 61);
             tbPhone.MaxLength = 20;
             tbPhone.Name = "tbPhone";
             tbPhone.Size = new Size(158, 20);
@@ -335,14 +337,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblEnsuranceNumber
             // 
             lblEnsuranceNumber.AutoSize = true;
-            lblEnsuranceNumber.Location = new Point(23, 120);
+            lblEnsuranceNumber.Location = new Point(23, 90);
             lblEnsuranceNumber.Name = "lblEnsuranceNumber";
             lblEnsuranceNumber.Text = "Страховой номер";
             // 
             // tbEnsuranceNumber
             // 
             tbEnsuranceNumber.CharacterCasing = CharacterCasing.Upper;
-            tbEnsuranceNumber.Location = new Point(183, 117);
+            tbEnsuranceNumber.Location = new Point(183, 87);
             tbEnsuranceNumber.MaxLength = 14;
             tbEnsuranceNumber.Name = "tbEnsuranceNumber";
             tbEnsuranceNumber.Size = new Size(168, 20);
@@ -350,7 +352,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // 
             // btnChoosePerson
             // 
-            btnChoosePerson.Location = new Point(357, 115);
+            btnChoosePerson.Location = new Point(357, 85);
             btnChoosePerson.Name = "btnChoosePerson";
             btnChoosePerson.Size = new Size(110, 23);
             btnChoosePerson.TabIndex = 7;
@@ -361,14 +363,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblFIO
             // 
             lblFIO.AutoSize = true;
-            lblFIO.Location = new Point(23, 146);
+            lblFIO.Location = new Point(23, 116);
             lblFIO.Name = "lblFIO";
             lblFIO.Text = "ФИО";
             // 
             // tbLastName
             // 
             tbLastName.CharacterCasing = CharacterCasing.Upper;
-            tbLastName.Location = new Point(183, 143);
+            tbLastName.Location = new Point(183, 113);
             tbLastName.MaxLength = 50;
             tbLastName.Name = "tbLastName";
             tbLastName.Size = new Size(131, 20);
@@ -377,7 +379,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // tbFirstName
             // 
             tbFirstName.CharacterCasing = CharacterCasing.Upper;
-            tbFirstName.Location = new Point(320, 143);
+            tbFirstName.Location = new Point(320, 113);
             tbFirstName.MaxLength = 50;
             tbFirstName.Name = "tbFirstName";
             tbFirstName.Size = new Size(125, 20);
@@ -386,7 +388,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // tbMiddleName
             // 
             tbMiddleName.CharacterCasing = CharacterCasing.Upper;
-            tbMiddleName.Location = new Point(451, 143);
+            tbMiddleName.Location = new Point(451, 113);
             tbMiddleName.MaxLength = 50;
             tbMiddleName.Name = "tbMiddleName";
             tbMiddleName.Size = new Size(127, 20);
@@ -395,7 +397,7 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblProfession
             // 
             lblProfession.AutoSize = true;
-            lblProfession.Location = new Point(23, 173);
+            lblProfession.Location = new Point(23, 142);
             lblProfession.Name = "lblProfession";
             lblProfession.Text = "Код профессии";
             // 
@@ -403,14 +405,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // 
             cbProfession.DropDownStyle = ComboBoxStyle.DropDownList;
             cbProfession.DropDownWidth = 600;
-            cbProfession.Location = new Point(183, 170);
+            cbProfession.Location = new Point(183, 139);
             cbProfession.Name = "cbProfession";
             cbProfession.Size = new Size(560, 21);
             cbProfession.TabIndex = 11;
             // 
             // btnChooseProfession
             // 
-            btnChooseProfession.Location = new Point(749, 168);
+            btnChooseProfession.Location = new Point(749, 137);
             btnChooseProfession.Name = "btnChooseProfession";
             btnChooseProfession.Size = new Size(110, 23);
             btnChooseProfession.TabIndex = 12;
@@ -422,14 +424,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblSpecialMark
             // 
             lblSpecialMark.AutoSize = true;
-            lblSpecialMark.Location = new Point(23, 200);
+            lblSpecialMark.Location = new Point(23, 168);
             lblSpecialMark.Name = "lblSpecialMark";
             lblSpecialMark.Text = "Особый показатель";
             // 
             // cbSpecialMark
             // 
             cbSpecialMark.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbSpecialMark.Location = new Point(183, 196);
+            cbSpecialMark.Location = new Point(183, 165);
             cbSpecialMark.Name = "cbSpecialMark";
             cbSpecialMark.Size = new Size(395, 21);
             cbSpecialMark.TabIndex = 13;
@@ -437,14 +439,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblActivityTypeCode
             // 
             lblActivityTypeCode.AutoSize = true;
-            lblActivityTypeCode.Location = new Point(23, 226);
+            lblActivityTypeCode.Location = new Point(23, 194);
             lblActivityTypeCode.Name = "lblActivityTypeCode";
             lblActivityTypeCode.Text = "Вид деятельности (код)";
             // 
             // cbActivityTypeCode
             // 
             cbActivityTypeCode.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbActivityTypeCode.Location = new Point(183, 223);
+            cbActivityTypeCode.Location = new Point(183, 191);
             cbActivityTypeCode.Name = "cbActivityTypeCode";
             cbActivityTypeCode.Size = new Size(262, 21);
             cbActivityTypeCode.TabIndex = 14;
@@ -452,14 +454,14 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // lblTariff
             // 
             lblTariff.AutoSize = true;
-            lblTariff.Location = new Point(23, 252);
+            lblTariff.Location = new Point(23, 220);
             lblTariff.Name = "lblTariff";
             lblTariff.Text = "Тариф";
             // 
             // cbTariff
             // 
             cbTariff.DropDownStyle = ComboBoxStyle.DropDownList;
-            cbTariff.Location = new Point(183, 249);
+            cbTariff.Location = new Point(183, 217);
             cbTariff.Name = "cbTariff";
             cbTariff.Size = new Size(100, 21);
             cbTariff.TabIndex = 15;

@@ -101,9 +101,11 @@ namespace VELLABEX.Nabivalka.PU6.Controls
                 DataSourceUpdateMode.OnPropertyChanged);
             tbMiddleName.DataBindings.Add("Text", this.viewModel, "MiddleName", false,
                 DataSourceUpdateMode.OnPropertyChanged);
-            // This overload leaves formatting off and uses the default update mode.
-            tbProfessionCode.DataBindings.Add("Text", this.viewModel, "Profession");
-            tbSpecialMark.DataBindings.Add("Text", this.viewModel, "SpecialMark");
+            // Formatting is off and the boxes only show the values: a box's text cannot be parsed back
+            // into a profession or special marks, and under Mono such a failed write-back on validation
+            // would keep the window from closing.
+            tbProfessionCode.DataBindings.Add("Text", this.viewModel, "Profession", false, DataSourceUpdateMode.Never);
+            tbSpecialMark.DataBindings.Add("Text", this.viewModel, "SpecialMark", false, DataSourceUpdateMode.Never);
             tbActivityTypeCode.DataBindings.Add("Text", this.viewModel, "ActivityTypeCode");
 
             // With formatting on, "f1" shows the tariff with one decimal, e.g. 7 becomes 7.0 or

@@ -28,6 +28,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         public override void Bind(ViewModel.PU6ViewModel viewModel)
         {
             base.Bind(viewModel);
+            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             pU6DisableCommonInformationControl.Bind(viewModel);
             pU6ChargeControl.Bind(viewModel);
         }
@@ -49,7 +50,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         }
 
         /// <summary>
-        /// Docks the read-only common information at the top (286 px) above the charges, which fill
+        /// Docks the read-only common information at the top (320 px, room for its rows when the font is scaled) above the charges, which fill
         /// the rest of mainPanel.
         /// </summary>
         private void InitializeComponent()
@@ -61,27 +62,27 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
             SuspendLayout();
             mainPanel.Controls.Add(pU6ChargeControl);
             mainPanel.Controls.Add(pU6DisableCommonInformationControl);
-            mainPanel.Size = new System.Drawing.Size(700, 590);
+            mainPanel.Size = new System.Drawing.Size(700, 624);
             btnBack.Location = new System.Drawing.Point(382, 12);
             btnNext.Location = new System.Drawing.Point(493, 12);
-            panelSteps.Location = new System.Drawing.Point(0, 590);
+            panelSteps.Location = new System.Drawing.Point(0, 624);
             panelSteps.Size = new System.Drawing.Size(700, 47);
             btnCancel.Location = new System.Drawing.Point(602, 12);
             pU6DisableCommonInformationControl.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             pU6DisableCommonInformationControl.Dock = System.Windows.Forms.DockStyle.Top;
             pU6DisableCommonInformationControl.Location = new System.Drawing.Point(0, 0);
             pU6DisableCommonInformationControl.Name = "pU6DisableCommonInformationControl";
-            pU6DisableCommonInformationControl.Size = new System.Drawing.Size(700, 286);
+            pU6DisableCommonInformationControl.Size = new System.Drawing.Size(700, 320);
             pU6DisableCommonInformationControl.TabIndex = 1;
             pU6DisableCommonInformationControl.TabStop = false;
             pU6ChargeControl.Dock = System.Windows.Forms.DockStyle.Fill;
-            pU6ChargeControl.Location = new System.Drawing.Point(0, 286);
+            pU6ChargeControl.Location = new System.Drawing.Point(0, 320);
             pU6ChargeControl.Name = "pU6ChargeControl";
             pU6ChargeControl.Size = new System.Drawing.Size(700, 304);
             pU6ChargeControl.TabIndex = 0;
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            ClientSize = new System.Drawing.Size(700, 637);
+            ClientSize = new System.Drawing.Size(700, 671);
             Icon = Helpers.BitmapUtils.LoadIcon("Images/this_icon.ico");
             Name = "ChargeStepForm";
             Text = "Начисления и взносы";

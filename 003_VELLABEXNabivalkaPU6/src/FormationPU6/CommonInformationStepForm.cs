@@ -113,10 +113,11 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         {
             base.Bind(viewModel);
             this.viewModel = viewModel;
-            // Enabled follows ActivityPeriodAccess. With formatting off and OnPropertyChanged
-            // mode, the periods control unlocks as soon as the view model reports the change, and
-            // stays disabled, its designer value, until then.
-            PU6ActivityPeriodControl.DataBindings.Add("Enabled", viewModel, "ActivityPeriodAccess", false, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged);
+            // Enabled follows ActivityPeriodAccess: the periods control unlocks as soon as the view
+            // model reports the change, and stays disabled, its designer value, until then. The
+            // binding only reads: under Mono a modal dialog disables the step's controls, which
+            // would otherwise write false back into ActivityPeriodAccess.
+            PU6ActivityPeriodControl.DataBindings.Add("Enabled", viewModel, "ActivityPeriodAccess", false, System.Windows.Forms.DataSourceUpdateMode.Never);
             // Child controls are bound after the base call, so they and the error provider work on
             // the same view model.
             pU6CommonInformationControl.Bind(viewModel);

@@ -46,7 +46,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             pU6DisableCommonInformationControl.BorderStyle = BorderStyle.Fixed3D;
             pU6DisableCommonInformationControl.Dock = DockStyle.Top;
             pU6DisableCommonInformationControl.Name = "pU6DisableCommonInformationControl";
-            pU6DisableCommonInformationControl.Size = new Size(917, 286);
+            pU6DisableCommonInformationControl.Size = new Size(917, 320);
             pU6DisableCommonInformationControl.TabIndex = 0;
             // 
             // pU6ActivityPeriodControl
@@ -86,7 +86,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // PU6ViewForm
             // 
             CancelButton = btnClose;
-            ClientSize = new Size(917, 820);
+            ClientSize = new Size(917, 860);
             Controls.Add(pU6ActivityPeriodControl);
             Controls.Add(pU6DisableChargeControl);
             Controls.Add(panelButtons);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace VELLABEX.Nabivalka.PU6.Utils
@@ -35,6 +36,31 @@ namespace VELLABEX.Nabivalka.PU6.Utils
             {
                 c.DataBindings.Clear();
             }
+        }
+
+        /// <summary>
+        /// При изменении свойства модели перечитывает привязанные к нему значения контрола и вложенных контролов
+        /// (Mono не обновляет привязки по событию INotifyPropertyChanged источника).
+        /// </summary>
+        /// <param name="control">Контрол, привязки которого и его вложенных контролов обновляются.</param>
+        /// <param name="viewModel">Модель представления - источник привязок.</param>
+        public static void ReadBindingsOnPropertyChanged(Control control, INotifyPropertyChanged viewModel)
+        {
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                List<Control> allControlls = new List<Control>();
+                EnumerateControls(control, allControlls);
+                foreach (Control c in allControlls)
+                {
+                    foreach (Binding b in c.DataBindings)
+                    {
+                        if (b.DataSource == viewModel && b.BindingMemberInfo.BindingField == e.PropertyName)
+                        {
+                            b.ReadValue();
+                        }
+                    }
+                }
+            };
         }
 
         private static void EnumerateControls(Control control, List<Control> allControlls)
