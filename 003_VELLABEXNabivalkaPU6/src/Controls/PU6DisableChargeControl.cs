@@ -8,6 +8,7 @@
  * whose charge is not editable.
  */
 using VELLABEX.Nabivalka.PU6.ViewModel;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -43,6 +44,13 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             // Only the designer columns are shown, each filled from the bound item through its
             // DataPropertyName.
             dgvAccruals.AutoGenerateColumns = false;
+            // Under Mono the cell text does not fit into 17-pixel rows in the designer's font and is
+            // not drawn at all, so there the rows keep the control's font and their default height.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                dgvAccruals.DefaultCellStyle.Font = dgvAccruals.Font;
+                dgvAccruals.RowTemplate.Height = new DataGridViewRow().Height;
+            }
         }
 
         public void Bind(PU6ViewModel viewModel)
