@@ -225,7 +225,7 @@ namespace VELLABEX.Nabivalka.PU6
         /// <summary>
         /// Пустые значения DTO показываются пустыми ячейками, тип формы - буквой
         /// </summary>
-        private void dgv_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        internal static void dgv_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             switch (e.Value)
             {
@@ -243,7 +243,7 @@ namespace VELLABEX.Nabivalka.PU6
             }
         }
 
-        private static DataGridView CreateGrid(string name)
+        internal static DataGridView CreateGrid(string name)
         {
             var grid = new DataGridView
             {
@@ -260,7 +260,7 @@ namespace VELLABEX.Nabivalka.PU6
             return grid;
         }
 
-        private static void AddColumn(DataGridView grid, string property, string header, int width, string format = null)
+        internal static void AddColumn(DataGridView grid, string property, string header, int width, string format = null)
         {
             var column = new DataGridViewTextBoxColumn
             {

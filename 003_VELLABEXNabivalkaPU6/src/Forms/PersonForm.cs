@@ -7,6 +7,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using VELLABEX.Nabivalka.PU6.Utils;
 using VELLABEX.Nabivalka.PU6.ViewModel;
 
 namespace VELLABEX.Nabivalka.PU6.Forms
@@ -42,20 +43,12 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             tbFirstName.DataBindings.Add("Text", viewModel, "FirstName", false, DataSourceUpdateMode.OnPropertyChanged);
             tbMiddleName.DataBindings.Add("Text", viewModel, "MiddleName", false, DataSourceUpdateMode.OnPropertyChanged);
             btnSave.DataBindings.Add("Enabled", viewModel, "SaveEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
+            MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             viewModel.PropertyChanged += viewModel_PropertyChanged;
         }
 
         private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // привязки в Mono не следят за INotifyPropertyChanged: значение перечитывается явно,
-            // кроме поля, в котором идет ввод
-            foreach (Control control in Controls)
-            {
-                foreach (Binding binding in control.DataBindings)
-                {
-                    if (binding.BindingMemberInfo.BindingField == e.PropertyName && !control.Focused) binding.ReadValue();
-                }
-            }
             // ошибки ставятся у полей явно: ErrorProvider в Mono не читает IDataErrorInfo источника
             foreach (TextBox textBox in new[] { tbEnsuranceNum, tbLastName, tbFirstName, tbMiddleName })
             {

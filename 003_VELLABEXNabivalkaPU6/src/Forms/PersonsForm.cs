@@ -5,10 +5,10 @@
  * SelectedPerson.
  */
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
+using VELLABEX.Nabivalka.PU6.Utils;
 using VELLABEX.Nabivalka.PU6.ViewModel;
 
 namespace VELLABEX.Nabivalka.PU6.Forms
@@ -60,7 +60,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             btnDelete.DataBindings.Add("Enabled", viewModel, "OperationEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
             btnChoose.DataBindings.Add("Enabled", viewModel, "OperationEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
             dgvPersons.DataSource = viewModel.Persons;
-            viewModel.PropertyChanged += viewModel_PropertyChanged;
+            MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
 
             btnChoose.Visible = chooseMode;
             CancelButton = btnCancel;
@@ -73,19 +73,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             {
                 btnCancel.Text = "Закрыть";
                 AcceptButton = btnFilter;
-            }
-        }
-
-        private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            // привязки в Mono не следят за INotifyPropertyChanged: значение перечитывается явно,
-            // кроме поля, в котором идет ввод
-            foreach (Control control in new Control[] { tbEnsuranceNum, tbLastName, tbFirstName, tbMiddleName, btnEdit, btnDelete, btnChoose })
-            {
-                foreach (Binding binding in control.DataBindings)
-                {
-                    if (binding.BindingMemberInfo.BindingField == e.PropertyName && !control.Focused) binding.ReadValue();
-                }
             }
         }
 

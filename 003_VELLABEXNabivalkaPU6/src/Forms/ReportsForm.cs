@@ -111,48 +111,13 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             return BaseDTO.IsNullValue(date) ? string.Empty : date.ToShortDateString();
         }
 
-        /// <summary>
-        /// Пустые значения DTO показываются пустыми ячейками
-        /// </summary>
-        private void dgv_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
-        {
-            if ((e.Value is int i && BaseDTO.IsNullValue(i)) || (e.Value is decimal d && BaseDTO.IsNullValue(d)) || (e.Value is DateTime dt && BaseDTO.IsNullValue(dt)))
-            {
-                e.Value = string.Empty;
-                e.FormattingApplied = true;
-            }
-        }
-
-        private static DataGridView CreateGrid(string name)
-        {
-            return new DataGridView
-            {
-                Name = name,
-                Dock = DockStyle.Fill,
-                AutoGenerateColumns = false,
-                AllowUserToAddRows = false,
-                AllowUserToDeleteRows = false,
-                ReadOnly = true,
-                MultiSelect = false,
-                SelectionMode = DataGridViewSelectionMode.FullRowSelect,
-                RowHeadersWidth = 24,
-                BackgroundColor = SystemColors.Window
-            };
-        }
-
-        private static void AddColumn(DataGridView grid, string property, string header, int width, string format = null)
-        {
-            var column = new DataGridViewTextBoxColumn { DataPropertyName = property, Name = "col" + property, HeaderText = header, Width = width };
-            if (format != null)
-                column.DefaultCellStyle.Format = format;
-            grid.Columns.Add(column);
-        }
-
         private void InitializeComponent()
         {
             splitContainer = new SplitContainer();
-            dgvReports = CreateGrid("dgvReports");
-            dgvRows = CreateGrid("dgvRows");
+            dgvReports = MainForm.CreateGrid("dgvReports");
+            dgvReports.MultiSelect = false;
+            dgvRows = MainForm.CreateGrid("dgvRows");
+            dgvRows.MultiSelect = false;
             lblReply = new Label();
             buttonsPanel = new FlowLayoutPanel();
             btnPrint = new Button();
@@ -161,27 +126,27 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             // dgvReports
             // 
-            AddColumn(dgvReports, "ReportId", "Номер перечня", 100);
-            AddColumn(dgvReports, "StartDate", "Дата перечня", 100, "d");
-            AddColumn(dgvReports, "ReplyFormDate", "Дата ответа", 100, "d");
-            AddColumn(dgvReports, "ImportDate", "Дата загрузки", 100, "d");
+            MainForm.AddColumn(dgvReports, "ReportId", "Номер перечня", 100);
+            MainForm.AddColumn(dgvReports, "StartDate", "Дата перечня", 100, "d");
+            MainForm.AddColumn(dgvReports, "ReplyFormDate", "Дата ответа", 100, "d");
+            MainForm.AddColumn(dgvReports, "ImportDate", "Дата загрузки", 100, "d");
             dgvReports.SelectionChanged += dgvReports_SelectionChanged;
             // 
             // dgvRows
             // 
-            AddColumn(dgvRows, "OrderNum", "№ п/п", 45);
-            AddColumn(dgvRows, "RowType", "Тип строки", 70);
-            AddColumn(dgvRows, "Reason", "Основание", 130);
-            AddColumn(dgvRows, "ProfessionCode", "Код профессии", 70);
-            AddColumn(dgvRows, "VELLABEXProfessionName", "Наименование профессии (должности)", 220);
-            AddColumn(dgvRows, "DepartmentName", "Структурное подразделение", 150);
-            AddColumn(dgvRows, "SpecialMark", "Особые показатели", 110);
-            AddColumn(dgvRows, "ActivityTypeCode", "Код вида деятельности", 90);
-            AddColumn(dgvRows, "Tariff", "Тариф", 50, "N1");
-            AddColumn(dgvRows, "WorkplacesAmount", "Рабочих мест", 60);
-            AddColumn(dgvRows, "ActualDateFrom", "Дата начала", 80, "d");
-            AddColumn(dgvRows, "ActualDateTo", "Дата окончания", 80, "d");
-            dgvRows.CellFormatting += dgv_CellFormatting;
+            MainForm.AddColumn(dgvRows, "OrderNum", "№ п/п", 45);
+            MainForm.AddColumn(dgvRows, "RowType", "Тип строки", 70);
+            MainForm.AddColumn(dgvRows, "Reason", "Основание", 130);
+            MainForm.AddColumn(dgvRows, "ProfessionCode", "Код профессии", 70);
+            MainForm.AddColumn(dgvRows, "VELLABEXProfessionName", "Наименование профессии (должности)", 220);
+            MainForm.AddColumn(dgvRows, "DepartmentName", "Структурное подразделение", 150);
+            MainForm.AddColumn(dgvRows, "SpecialMark", "Особые показатели", 110);
+            MainForm.AddColumn(dgvRows, "ActivityTypeCode", "Код вида деятельности", 90);
+            MainForm.AddColumn(dgvRows, "Tariff", "Тариф", 50, "N1");
+            MainForm.AddColumn(dgvRows, "WorkplacesAmount", "Рабочих мест", 60);
+            MainForm.AddColumn(dgvRows, "ActualDateFrom", "Дата начала", 80, "d");
+            MainForm.AddColumn(dgvRows, "ActualDateTo", "Дата окончания", 80, "d");
+            dgvRows.CellFormatting += MainForm.dgv_CellFormatting;
             // 
             // splitContainer
             // 

@@ -39,8 +39,8 @@ namespace VELLABEX.Nabivalka.PU6.Utils
         }
 
         /// <summary>
-        /// При изменении свойства модели перечитывает привязанные к нему значения контрола и вложенных контролов
-        /// (Mono не обновляет привязки по событию INotifyPropertyChanged источника).
+        /// При изменении свойства модели перечитывает привязанные к нему значения контрола и вложенных контролов,
+        /// кроме контрола, в котором идет ввод (Mono не обновляет привязки по событию INotifyPropertyChanged источника).
         /// </summary>
         /// <param name="control">Контрол, привязки которого и его вложенных контролов обновляются.</param>
         /// <param name="viewModel">Модель представления - источник привязок.</param>
@@ -54,7 +54,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 {
                     foreach (Binding b in c.DataBindings)
                     {
-                        if (b.DataSource == viewModel && b.BindingMemberInfo.BindingField == e.PropertyName)
+                        if (b.DataSource == viewModel && b.BindingMemberInfo.BindingField == e.PropertyName && !c.Focused)
                         {
                             b.ReadValue();
                         }
