@@ -34,7 +34,10 @@ namespace VELLABEX.Nabivalka.PU6
             }
             try
             {
-                Printer.Print(PU6FormsChecker.LoadFullForms(forms));
+                var fullForms = PU6FormsChecker.LoadFullForms(forms);
+                // формы вне пачки не хранят номер плательщика, печать берет его из формы
+                fullForms.ForEach(f => f.PayerId = f.Payer.PayerId);
+                Printer.Print(fullForms);
             }
             catch (Exception ex)
             {
