@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using VELLABEX.Domain.PU6.DTO;
+using VELLABEX.Nabivalka.PU6.Utils;
 using VELLABEX.Nabivalka.PU6.ViewModel;
 
 namespace VELLABEX.Nabivalka.PU6.Forms
@@ -32,6 +33,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             viewModel.PreviewSplitOnPacks(fromPackNum);
             dgvPacks.DataSource = viewModel.Packs;
             nudNewPackNum.DataBindings.Add("Value", viewModel, "NewPackNum", true, DataSourceUpdateMode.OnPropertyChanged);
+            MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             dgvPacks.SelectionChanged += dgvPacks_SelectionChanged;
             dgvPacks_SelectionChanged(dgvPacks, EventArgs.Empty);
         }
