@@ -30,9 +30,9 @@ namespace VELLABEX.Nabivalka.PU6.Forms
         public AverageSalaryForm()
         {
             InitializeComponent();
-            // годы справочника и следующий за последним, чтобы можно было ввести новый год
+            // годы справочника (и не менее десяти прошлых лет) и следующий за последним, чтобы можно было ввести новый год
             int[] range = averageSalaryDB.GetMinAndMaxYear();
-            int minYear = BaseDTO.IsNullValue(range[0]) ? DateTime.Now.Year : range[0];
+            int minYear = BaseDTO.IsNullValue(range[0]) ? DateTime.Now.Year - 10 : Math.Min(range[0], DateTime.Now.Year - 10);
             int maxYear = BaseDTO.IsNullValue(range[1]) ? DateTime.Now.Year : range[1];
             for (int year = maxYear + 1; year >= minYear; year--)
                 cbYear.Items.Add(new YearViewModel { Year = year });
