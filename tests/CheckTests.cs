@@ -41,7 +41,7 @@ insert into tblPU6Contribution (PU6CId, PU6Id, PayerId, Year, Month, PaymentSum,
 
                 checker.Check(new PU6DB().GetUnpackedPU6Forms());
 
-                Assert.Equal(new[] { 2, 2, 1 }, new[] { checker.TotalCount, checker.ProcessedCount, checker.ErrorFormsCount });
+                Assert.Equal(new[] { 2, 1 }, new[] { checker.TotalCount, checker.ErrorFormsCount });
                 var row = Assert.Single(checker.Rows);
                 Assert.Equal("ПЕТРОВ П.П.", row.PersonName);
                 Assert.StartsWith("1) В форме ПУ-6 (год формы: 2025, квартал формы: 1) значение реквизита «Начислено (рублей) взносов", row.ErrorText);

@@ -73,16 +73,30 @@ namespace VELLABEX.Nabivalka.PU6
 
         private void mnuUnloadPack_Click(object sender, EventArgs e)
         {
-            var pack = GetSelectedPackWithForms();
-            if (pack != null)
-                PU6PackUnloader.UnloadPack(pack);
+            RunOnSelectedPack(pack => PU6PackUnloader.UnloadPack(pack), "Выгрузка пачки");
         }
 
         private void mnuPrintPack_Click(object sender, EventArgs e)
         {
-            var pack = GetSelectedPackWithForms();
-            if (pack != null)
-                Printer.Print(pack);
+            RunOnSelectedPack(Printer.Print, "Печать пачки");
+        }
+
+        /// <summary>
+        /// Действие над выбранной пачкой архива с ее формами; ошибка показывается пользователю
+        /// </summary>
+        private void RunOnSelectedPack(Action<PackDTO> action, string caption)
+        {
+            try
+            {
+                var pack = GetSelectedPackWithForms();
+                if (pack != null)
+                    action(pack);
+            }
+            catch (Exception ex)
+            {
+                Program.Log.Error(ex.Message, ex);
+                MessageBox.Show(ex.Message, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void mnuDeletePack_Click(object sender, EventArgs e)

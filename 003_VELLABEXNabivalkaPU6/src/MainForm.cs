@@ -68,9 +68,7 @@ namespace VELLABEX.Nabivalka.PU6
             InitPersonCommands();
             InitReportCommands();
             InitServiceCommands();
-            FillFilterSources();
-            RefreshOperative();
-            RefreshArchive();
+            RefreshAll();
         }
 
         // Commands of each area, in the MainForm.<Area>.cs parts: forms (entering, editing, deleting),

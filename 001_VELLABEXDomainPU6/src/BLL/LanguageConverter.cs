@@ -130,32 +130,18 @@ namespace VELLABEX.Domain.PU6.BLL
 
         public static string GetCyrillicString(string input)
         {
-            if (input == null)
-            {
-                return null;
-            }
-            var chars = input.ToCharArray();
-            for (int i = 0; i < chars.Length; i++)
-            {
-                if (chars[i] >= StartCharEnAlphabet && chars[i] <= FinishCharEnAlphabet)
-                {
-                    if (TableEnRu.ContainsKey(chars[i]))
-                    {
-                        chars[i] = TableEnRu[chars[i]];
-                    }
-                    else
-                    {
-                        return null;
-                    }
-                }
-            }
-            return new string(chars);
+            return ToCyrillic(input, false);
         }
 
         /// <summary>
         /// Как GetCyrillicString, но латинские I и V (допустимые в ФИО) остаются как есть
         /// </summary>
         public static string TryGetCyrillicStringWithSpecChars(string input)
+        {
+            return ToCyrillic(input, true);
+        }
+
+        private static string ToCyrillic(string input, bool keepIV)
         {
             if (input == null)
             {
@@ -164,7 +150,7 @@ namespace VELLABEX.Domain.PU6.BLL
             var chars = input.ToCharArray();
             for (int i = 0; i < chars.Length; i++)
             {
-                if (chars[i] >= StartCharEnAlphabet && chars[i] <= FinishCharEnAlphabet && chars[i] != 'I' && chars[i] != 'V')
+                if (chars[i] >= StartCharEnAlphabet && chars[i] <= FinishCharEnAlphabet && !(keepIV && (chars[i] == 'I' || chars[i] == 'V')))
                 {
                     if (TableEnRu.ContainsKey(chars[i]))
                     {

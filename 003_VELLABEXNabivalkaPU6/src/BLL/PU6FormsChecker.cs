@@ -21,11 +21,6 @@ namespace VELLABEX.Nabivalka.PU6.BLL
         public int TotalCount { get; private set; }
 
         /// <summary>
-        /// Проверено форм
-        /// </summary>
-        public int ProcessedCount { get; private set; }
-
-        /// <summary>
         /// Форм с ошибками
         /// </summary>
         public int ErrorFormsCount { get; private set; }
@@ -58,15 +53,17 @@ namespace VELLABEX.Nabivalka.PU6.BLL
         public void Check(List<PU6DTO> forms)
         {
             TotalCount = forms.Count;
-            foreach (PU6DTO dto in LoadFullForms(forms))
+            List<PU6DTO> fullForms = LoadFullForms(forms);
+            PU6ValidationContextBase pu6ValidationContext = new PU6ValidationContextBase(new PU6DB(), new SpecialMarkDB(),
+                new ActivityTypeCodeDB(), new ProfessionDB(), new ProfessionDetailDB(), new VELLABEXRowDB(),
+                new AverageSalaryDB(), new DAL.Client.PersonDB(), new Version(3, 0), new RecontrolExclusionsDb());
+            // у всех форм один страхователь
+            VELLABEXPayerDTO payer = fullForms.Count > 0 ? fullForms[0].Payer : null;
+            var ruleSet = new RuleSetNabivalka(payer != null && payer.IsCheckRegAndLiqDates);
+            foreach (PU6DTO dto in fullForms)
             {
-                PU6ValidationContextBase pu6ValidationContext = new PU6ValidationContextBase(new PU6DB(), new SpecialMarkDB(),
-                    new ActivityTypeCodeDB(), new ProfessionDB(), new ProfessionDetailDB(), new VELLABEXRowDB(),
-                    new AverageSalaryDB(), new DAL.Client.PersonDB(), new Version(3, 0), new RecontrolExclusionsDb());
-
-                bool isCheckRegLiqDates = dto.Payer != null && dto.Payer.IsCheckRegAndLiqDates;
-
-                var validator = new PU6ValidatorNabivalka(pu6ValidationContext, new RuleSetNabivalka(isCheckRegLiqDates));
+                // сообщения копятся в проверяющем: для каждой формы - свой
+                var validator = new PU6ValidatorNabivalka(pu6ValidationContext, ruleSet);
 
                 if (!validator.Check(dto))
                 {
@@ -74,7 +71,6 @@ namespace VELLABEX.Nabivalka.PU6.BLL
                     Rows.Add(new ValidationResultPrintRow(dto.EnsuranceNum, dto.LName, dto.FName ?? "", dto.MName ?? "",
                         NabivalkaValidationLogFormatter.GetErrorTextForOnePU6(validator)));
                 }
-                ProcessedCount++;
             }
         }
     }

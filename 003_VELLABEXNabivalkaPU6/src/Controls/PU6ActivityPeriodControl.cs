@@ -75,7 +75,6 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         public void Bind(PU6ViewModel viewModel)
         {
             this.viewModel = viewModel;
-            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             activityTypeCodeColumn.DataSource = viewModel.ChoosedActivityTypeCodes;
             dgvPeriods.DataSource = viewModel.ActivityPeriods;
             tbExtra21Sum.DataBindings.Add("Text", viewModel, "Extra21Sum", true, DataSourceUpdateMode.Never);

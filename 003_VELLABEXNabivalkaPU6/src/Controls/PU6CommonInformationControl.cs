@@ -75,7 +75,6 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         public void Bind(PU6ViewModel viewModel)
         {
             this.viewModel = viewModel;
-            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             chkConclusion.Visible = viewModel.IsConclusionAvailableForPayer;
             btnChooseProfession.Visible = viewModel.IsConclusionAvailableForPayer;
             chkConclusion.DataBindings.Add("Checked", viewModel, "IsFormByConclusion", false, DataSourceUpdateMode.OnPropertyChanged);

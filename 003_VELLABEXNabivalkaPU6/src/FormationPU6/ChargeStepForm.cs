@@ -28,7 +28,6 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         public override void Bind(ViewModel.PU6ViewModel viewModel)
         {
             base.Bind(viewModel);
-            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
             pU6DisableCommonInformationControl.Bind(viewModel);
             pU6ChargeControl.Bind(viewModel);
         }

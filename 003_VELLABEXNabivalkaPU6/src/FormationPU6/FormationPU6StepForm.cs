@@ -3,7 +3,8 @@
  * Back, Next and Cancel buttons. Clicks go through the virtual OnNext, OnBack and OnCancel
  * methods, which derived steps override to act before the matching event reaches whoever drives
  * the wizard. Bind attaches the view model to an ErrorProvider, whose marks refresh on
- * UpdateErrors and every time the window is activated. On load (on Windows; not under Mono), the
+ * UpdateErrors and every time the window is activated, and re-reads the bound values on the view
+ * model's changes (Mono's bindings do not). On load (on Windows; not under Mono), the
  * window's system menu loses its last item.
  */
 using System;
@@ -88,6 +89,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
             // ErrorProvider reads errors through IDataErrorInfo when the source implements it, and
             // marks controls bound to those properties.
             this.errorProvider.DataSource = viewModel;
+            Utils.MVVMHelper.ReadBindingsOnPropertyChanged(this, viewModel);
         }
 
         public void UpdateErrors()

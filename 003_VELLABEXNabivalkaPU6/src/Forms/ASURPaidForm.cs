@@ -110,14 +110,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             RefreshTransfers();
         }
 
-        private static void AddColumn(DataGridView grid, string property, string header, int width, string format = null)
-        {
-            var column = new DataGridViewTextBoxColumn { DataPropertyName = property, Name = "col" + property, HeaderText = header, Width = width };
-            if (format != null)
-                column.DefaultCellStyle.Format = format;
-            grid.Columns.Add(column);
-        }
-
         private NumericUpDown AddField(string caption, int x, int y, decimal maximum, int decimalPlaces, int width)
         {
             panelEdit.Controls.Add(new Label { Text = caption, AutoSize = true, Location = new System.Drawing.Point(x, y + 3) });
@@ -153,13 +145,13 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvTransfers.ReadOnly = true;
             dgvTransfers.RowHeadersWidth = 24;
             dgvTransfers.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            AddColumn(dgvTransfers, "Year", "Год", 50);
-            AddColumn(dgvTransfers, "Quarter", "Квартал", 55);
-            AddColumn(dgvTransfers, "PayedYear_Text", "Оплачено за предыдущие периоды", 120);
-            AddColumn(dgvTransfers, "Month1_Text", "Первый месяц", 150);
-            AddColumn(dgvTransfers, "Month2_Text", "Второй месяц", 150);
-            AddColumn(dgvTransfers, "Month3_Text", "Третий месяц", 150);
-            AddColumn(dgvTransfers, "EditDate", "Дата заполнения", 100, "d");
+            MainForm.AddColumn(dgvTransfers, "Year", "Год", 50);
+            MainForm.AddColumn(dgvTransfers, "Quarter", "Квартал", 55);
+            MainForm.AddColumn(dgvTransfers, "PayedYear_Text", "Оплачено за предыдущие периоды", 120);
+            MainForm.AddColumn(dgvTransfers, "Month1_Text", "Первый месяц", 150);
+            MainForm.AddColumn(dgvTransfers, "Month2_Text", "Второй месяц", 150);
+            MainForm.AddColumn(dgvTransfers, "Month3_Text", "Третий месяц", 150);
+            MainForm.AddColumn(dgvTransfers, "EditDate", "Дата заполнения", 100, "d");
             dgvTransfers.SelectionChanged += dgvTransfers_SelectionChanged;
             panelEdit.Dock = DockStyle.Bottom;
             panelEdit.Name = "panelEdit";

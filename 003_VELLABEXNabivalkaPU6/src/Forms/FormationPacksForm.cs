@@ -70,11 +70,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             }
         }
 
-        private static void AddColumn(DataGridView grid, string property, string header, int width)
-        {
-            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = property, Name = "col" + property, HeaderText = header, Width = width });
-        }
-
         private void InitializeComponent()
         {
             dgvPacks = new DataGridView();
@@ -97,11 +92,11 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvPacks.ReadOnly = true;
             dgvPacks.RowHeadersWidth = 24;
             dgvPacks.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            AddColumn(dgvPacks, "NumberPack", "Номер пачки", 90);
-            AddColumn(dgvPacks, "PU6TypeString", "Тип", 50);
-            AddColumn(dgvPacks, "Year", "Год", 60);
-            AddColumn(dgvPacks, "Quarter", "Квартал", 60);
-            AddColumn(dgvPacks, "PU6Count", "Количество форм", 110);
+            MainForm.AddColumn(dgvPacks, "NumberPack", "Номер пачки", 90);
+            MainForm.AddColumn(dgvPacks, "PU6TypeString", "Тип", 50);
+            MainForm.AddColumn(dgvPacks, "Year", "Год", 60);
+            MainForm.AddColumn(dgvPacks, "Quarter", "Квартал", 60);
+            MainForm.AddColumn(dgvPacks, "PU6Count", "Количество форм", 110);
             lblNewPackNum.AutoSize = true;
             lblNewPackNum.Location = new System.Drawing.Point(12, 16);
             lblNewPackNum.Name = "lblNewPackNum";

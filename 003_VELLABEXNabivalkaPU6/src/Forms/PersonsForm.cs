@@ -6,7 +6,6 @@
  */
 using System;
 using System.Windows.Forms;
-using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
 using VELLABEX.Nabivalka.PU6.Utils;
 using VELLABEX.Nabivalka.PU6.ViewModel;
@@ -86,16 +85,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             if (e.RowIndex < 0) return;
             if (chooseMode) Choose();
             else EditPerson();
-        }
-
-        private void dgvPersons_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
-        {
-            // отчество без значения показывается пустой ячейкой
-            if (e.Value is string s && BaseDTO.IsNullValue(s))
-            {
-                e.Value = string.Empty;
-                e.FormattingApplied = true;
-            }
         }
 
         private void btnFilter_Click(object sender, EventArgs e)
@@ -253,7 +242,6 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             dgvPersons.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "MiddleName", Name = "colMiddleName", HeaderText = "Отчество", Width = 160, SortMode = DataGridViewColumnSortMode.Automatic });
             dgvPersons.SelectionChanged += dgvPersons_SelectionChanged;
             dgvPersons.CellDoubleClick += dgvPersons_CellDoubleClick;
-            dgvPersons.CellFormatting += dgvPersons_CellFormatting;
             // 
             // panelButtons
             // 

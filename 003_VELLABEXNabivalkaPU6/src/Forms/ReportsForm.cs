@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
+using VELLABEX.Domain.PU6.Helpers;
 using VELLABEX.Nabivalka.PU6.DAL.Client;
 using VELLABEX.Nabivalka.PU6.Printing;
 
@@ -94,21 +95,16 @@ namespace VELLABEX.Nabivalka.PU6.Forms
                 ActivityTypeCodeName = row.ActivityTypeCode,
                 Tariff = BaseDTO.IsNullValue(row.Tariff) ? string.Empty : row.Tariff.ToString("N1"),
                 WorkplacesAmount = BaseDTO.IsNullValue(row.WorkplacesAmount) ? string.Empty : row.WorkplacesAmount.ToString(),
-                BeginDate = ToText(row.BeginDate),
-                EndDate = ToText(row.EndDate),
-                ActualDateFrom = ToText(row.ActualDateFrom),
-                ActualDateTo = ToText(row.ActualDateTo),
-                CancelDate = ToText(row.CancelDate),
+                BeginDate = row.BeginDate.FormatDateToString(),
+                EndDate = row.EndDate.FormatDateToString(),
+                ActualDateFrom = row.ActualDateFrom.FormatDateToString(),
+                ActualDateTo = row.ActualDateTo.FormatDateToString(),
+                CancelDate = row.CancelDate.FormatDateToString(),
                 DeletedByRowNum = BaseDTO.IsNullValue(row.DeletedByRow) ? string.Empty : row.DeletedByRow.ToString(),
                 DeletedByReportNum = BaseDTO.IsNullValue(row.DeletedByReportNum) ? string.Empty : row.DeletedByReportNum.ToString(),
-                ReportStartDate = ToText(row.ReportStartDate),
+                ReportStartDate = row.ReportStartDate.FormatDateToString(),
                 ReportID = row.ReportId
             };
-        }
-
-        private static string ToText(DateTime date)
-        {
-            return BaseDTO.IsNullValue(date) ? string.Empty : date.ToShortDateString();
         }
 
         private void InitializeComponent()

@@ -23,7 +23,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             InitializeComponent();
             _checker = checker;
             lblTotal.Text = string.Format("Всего форм: {0}.   Обработано: {1}.   Некорректных форм: {2}.",
-                checker.TotalCount, checker.ProcessedCount, checker.ErrorFormsCount);
+                checker.TotalCount, checker.TotalCount, checker.ErrorFormsCount);
             dgvErrors.DataSource = checker.Rows;
         }
 
@@ -40,7 +40,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
         {
             try
             {
-                Printer.Print(_checker.Rows, _checker.TotalCount, _checker.ProcessedCount, _checker.ErrorFormsCount);
+                Printer.Print(_checker.Rows, _checker.TotalCount, _checker.TotalCount, _checker.ErrorFormsCount);
             }
             catch (Exception ex)
             {

@@ -41,12 +41,13 @@ namespace VELLABEX.Nabivalka.PU6.Utils
         /// <summary>
         /// При изменении свойства модели перечитывает привязанные к нему значения контрола и вложенных контролов,
         /// кроме контрола, в котором идет ввод (Mono не обновляет привязки по событию INotifyPropertyChanged источника).
+        /// Подписка снимается, когда окно контрола закрывается.
         /// </summary>
         /// <param name="control">Контрол, привязки которого и его вложенных контролов обновляются.</param>
         /// <param name="viewModel">Модель представления - источник привязок.</param>
         public static void ReadBindingsOnPropertyChanged(Control control, INotifyPropertyChanged viewModel)
         {
-            viewModel.PropertyChanged += (sender, e) =>
+            PropertyChangedEventHandler handler = (sender, e) =>
             {
                 List<Control> allControlls = new List<Control>();
                 EnumerateControls(control, allControlls);
@@ -61,6 +62,10 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     }
                 }
             };
+            viewModel.PropertyChanged += handler;
+            Form form = control.FindForm();
+            if (form != null)
+                form.FormClosed += (sender, e) => viewModel.PropertyChanged -= handler;
         }
 
         private static void EnumerateControls(Control control, List<Control> allControlls)

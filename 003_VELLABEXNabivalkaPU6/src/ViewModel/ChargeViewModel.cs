@@ -1,19 +1,16 @@
 using System;
-using System.ComponentModel;
 
 namespace VELLABEX.Nabivalka.PU6.ViewModel
 {
     /// <summary>
     /// Начисления одного месяца (или строка итогов): выплаты и взносы по тарифу
     /// </summary>
-    public class ChargeViewModel : INotifyPropertyChanged
+    public class ChargeViewModel : ViewModelBase
     {
         private decimal? paymentSum;
         private decimal? contributionSum;
         private bool isEdit;
         private decimal tariff;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// Название месяца
@@ -94,11 +91,6 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
             ContributionSum = PaymentSum == null
                 ? (decimal?)null
                 : Math.Round(Tariff * PaymentSum.Value / 100, 2, MidpointRounding.AwayFromZero);
-        }
-
-        private void NotifyPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

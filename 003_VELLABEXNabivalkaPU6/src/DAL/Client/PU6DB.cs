@@ -96,13 +96,8 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             "  and substr(ifnull(FName, ''),1,1) = substr(ifnull(@FNameInitial, ''),1,1) " +
             "  and substr(ifnull(MName, ''),1,1) = substr(ifnull(@MNameInitial, ''),1,1) ";
 
-        public static string selectPrevPU6Command = "select PU6ID,PU6PACKID,PUPID,PU6TYPE, " +
-            "    PAYERID,ENSURANCENUM,LNAME,FNAME,MNAME,YEAR, " +
-            "    QUARTER,TARIFF,PAYMENTSUM,CONTRIBUTIONSUM,CONTRIBUTION,ACTIVITYPERIODCOUNT,CONTRIBUTIONCOUNT, " +
-            "    FILLDATE, PHONE, ACTIVITYTYPECODE, PPSPROFESSIONID, PROFESSIONID, PROFESSIONDETAILID, " +
-            "    COMPLEXDOCTORCODE, SPECIALMARK1, SPECIALMARK2, " +
-            "    PROFESSIONCODE, PROFESSIONSUBCODE, IsOKRB, ByConclusion " +
-            "    from tblPU6 where EnsuranceNum = @EnsuranceNum and (Year < @Year or (Year = @Year and Quarter < @Quarter)) " +
+        public static string selectPrevPU6Command = selectCommandByFilter +
+            " and EnsuranceNum = @EnsuranceNum and (Year < @Year or (Year = @Year and Quarter < @Quarter)) " +
             "    order by Year desc, Quarter desc, PU6Id desc limit 1;";
 
         public static string updateFillDateCommand = "update tblPU6 set FillDate = @FillDate where PU6Id = @PU6Id";
