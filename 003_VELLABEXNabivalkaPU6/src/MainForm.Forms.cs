@@ -177,14 +177,7 @@ namespace VELLABEX.Nabivalka.PU6
         /// </summary>
         private void ShowSavedForm(PU6ChangeEventArgs e)
         {
-            if (e.ChangeType == ChangeType.Add)
-            {
-                RefreshAll();
-            }
-            else
-            {
-                RefreshOperative();
-            }
+            RefreshAll();
             foreach (DataGridViewRow row in dgvOperative.Rows)
             {
                 row.Selected = ((PU6DTO)row.DataBoundItem).PU6Id == e.PU6Id;

@@ -163,8 +163,8 @@ namespace VELLABEX.Nabivalka.PU6
                 comboBox.Items.Add(new PU6TypeViewModel { PU6Type = PU6Type.None });
                 foreach (PU6Type pu6Type in Enum.GetValues(typeof(PU6Type)))
                 {
-                    // пачки хранят только основные типы
-                    if (pu6Type != PU6Type.None && (comboBox == cbOpPU6Type || PU6TypeConverter.ToServerPU6Type(pu6Type) == pu6Type))
+                    // фильтры различают только основные типы
+                    if (pu6Type != PU6Type.None && PU6TypeConverter.ToServerPU6Type(pu6Type) == pu6Type)
                         comboBox.Items.Add(new PU6TypeViewModel { PU6Type = pu6Type });
                 }
                 comboBox.SelectedIndex = 0;
