@@ -127,7 +127,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
 
         private void InitializeComponent()
         {
-            dgvTransfers = new DataGridView();
+            dgvTransfers = MainForm.CreateGrid("dgvTransfers");
             panelEdit = new Panel();
             btnAdd = new Button();
             btnSave = new Button();
@@ -136,15 +136,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             ((System.ComponentModel.ISupportInitialize)dgvTransfers).BeginInit();
             panelEdit.SuspendLayout();
             SuspendLayout();
-            dgvTransfers.AllowUserToAddRows = false;
-            dgvTransfers.AllowUserToDeleteRows = false;
-            dgvTransfers.AutoGenerateColumns = false;
-            dgvTransfers.Dock = DockStyle.Fill;
             dgvTransfers.MultiSelect = false;
-            dgvTransfers.Name = "dgvTransfers";
-            dgvTransfers.ReadOnly = true;
-            dgvTransfers.RowHeadersWidth = 24;
-            dgvTransfers.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             MainForm.AddColumn(dgvTransfers, "Year", "Год", 50);
             MainForm.AddColumn(dgvTransfers, "Quarter", "Квартал", 55);
             MainForm.AddColumn(dgvTransfers, "PayedYear_Text", "Оплачено за предыдущие периоды", 120);

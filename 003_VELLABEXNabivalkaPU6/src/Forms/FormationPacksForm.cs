@@ -72,7 +72,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
 
         private void InitializeComponent()
         {
-            dgvPacks = new DataGridView();
+            dgvPacks = MainForm.CreateGrid("dgvPacks");
             panelButtons = new Panel();
             lblNewPackNum = new Label();
             nudNewPackNum = new NumericUpDown();
@@ -83,15 +83,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             ((System.ComponentModel.ISupportInitialize)nudNewPackNum).BeginInit();
             panelButtons.SuspendLayout();
             SuspendLayout();
-            dgvPacks.AllowUserToAddRows = false;
-            dgvPacks.AllowUserToDeleteRows = false;
-            dgvPacks.AutoGenerateColumns = false;
-            dgvPacks.Dock = DockStyle.Fill;
             dgvPacks.MultiSelect = false;
-            dgvPacks.Name = "dgvPacks";
-            dgvPacks.ReadOnly = true;
-            dgvPacks.RowHeadersWidth = 24;
-            dgvPacks.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             MainForm.AddColumn(dgvPacks, "NumberPack", "Номер пачки", 90);
             MainForm.AddColumn(dgvPacks, "PU6TypeString", "Тип", 50);
             MainForm.AddColumn(dgvPacks, "Year", "Год", 60);

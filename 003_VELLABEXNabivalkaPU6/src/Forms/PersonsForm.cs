@@ -157,7 +157,7 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             tbMiddleName = new TextBox();
             btnFilter = new Button();
             btnReset = new Button();
-            dgvPersons = new DataGridView();
+            dgvPersons = MainForm.CreateGrid("dgvPersons");
             panelButtons = new FlowLayoutPanel();
             btnAdd = new Button();
             btnEdit = new Button();
@@ -226,20 +226,11 @@ namespace VELLABEX.Nabivalka.PU6.Forms
             // 
             // dgvPersons
             // 
-            dgvPersons.AllowUserToAddRows = false;
-            dgvPersons.AllowUserToDeleteRows = false;
-            dgvPersons.AutoGenerateColumns = false;
-            dgvPersons.BackgroundColor = System.Drawing.SystemColors.Window;
-            dgvPersons.Dock = DockStyle.Fill;
             dgvPersons.MultiSelect = false;
-            dgvPersons.Name = "dgvPersons";
-            dgvPersons.ReadOnly = true;
-            dgvPersons.RowHeadersWidth = 24;
-            dgvPersons.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            dgvPersons.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "EnsuranceNumber", Name = "colEnsuranceNumber", HeaderText = "Страховой номер", Width = 130, SortMode = DataGridViewColumnSortMode.Automatic });
-            dgvPersons.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "LastName", Name = "colLastName", HeaderText = "Фамилия", Width = 160, SortMode = DataGridViewColumnSortMode.Automatic });
-            dgvPersons.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "FirstName", Name = "colFirstName", HeaderText = "Имя", Width = 140, SortMode = DataGridViewColumnSortMode.Automatic });
-            dgvPersons.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "MiddleName", Name = "colMiddleName", HeaderText = "Отчество", Width = 160, SortMode = DataGridViewColumnSortMode.Automatic });
+            MainForm.AddColumn(dgvPersons, "EnsuranceNumber", "Страховой номер", 130);
+            MainForm.AddColumn(dgvPersons, "LastName", "Фамилия", 160);
+            MainForm.AddColumn(dgvPersons, "FirstName", "Имя", 140);
+            MainForm.AddColumn(dgvPersons, "MiddleName", "Отчество", 160);
             dgvPersons.SelectionChanged += dgvPersons_SelectionChanged;
             dgvPersons.CellDoubleClick += dgvPersons_CellDoubleClick;
             // 
