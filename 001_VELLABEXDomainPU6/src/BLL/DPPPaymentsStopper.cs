@@ -110,7 +110,7 @@ namespace VELLABEX.Domain.PU6.BLL
 
             if (contribs1 != null && contribs2 == null) return true;
             if (contribs1 == null && contribs2 != null) return true;
-            if (contribs1 == null) return true;
+            if (contribs1 == null) return false;
 
             if (contribs1.Count != contribs2.Count) return true;
 
