@@ -51,7 +51,7 @@ namespace VELLABEX.Domain.PU6.BLL
 
         public static bool AreValidSymbolsAndLength(string ensuranceNum)
         {
-            return (ensuranceNum != null) && (Regex.IsMatch(ensuranceNum, "^[0-9A-Z]{14}$") || Regex.IsMatch(ensuranceNum, "^[A-ZA-Я]{14}$"));
+            return (ensuranceNum != null) && (Regex.IsMatch(ensuranceNum, "^[0-9A-Z]{14}$") || Regex.IsMatch(ensuranceNum, "^[0-9A-ZA-Я]{14}$"));
         }
 
         public static bool Check2(string ensuranceNumber)
@@ -66,7 +66,7 @@ namespace VELLABEX.Domain.PU6.BLL
                 return Check(LanguageConverter.GetLatinString(ensuranceNumber));
             }
 
-            return true;
+            return Check(ensuranceNumber);
         }
     }
 }
