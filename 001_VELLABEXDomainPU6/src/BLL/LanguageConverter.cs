@@ -93,7 +93,7 @@ namespace VELLABEX.Domain.PU6.BLL
                 return null;
             }
             temp = GetCyrillicString(inputPerson.MiddleName);
-            if (temp != null)
+            if (temp != null || inputPerson.MiddleName == null)
             {
                 outpPerson.MiddleName = temp;
             }
