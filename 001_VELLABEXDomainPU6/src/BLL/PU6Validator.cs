@@ -136,8 +136,15 @@ namespace VELLABEX.Domain.PU6.BLL
 
                         result = CheckLSZL(lszl, pack.Year, pack.Quarter, pack.PU6Type) && result;
                     }
-                    catch (PersonMissingException)
+                    catch (PersonMissingException ex)
                     {
+                        ErrorMessages.Add(new RuleMessage(
+                                              RuleMessageType.Other,
+                                              string.Format(ValidationMessages.pu1_110001.Text, ex.Message),
+                                              ValidationMessages.pu1_110001.Code,
+                                              pack.Payer,
+                                              ex.PU6)
+                            );
                         result = false;
                     }
                 }
