@@ -16,7 +16,7 @@ namespace VELLABEX.Domain.PU6.BLL
 
         public static string GetHtmlText(PU6Validator validator)
         {
-            return GetSimpleText(validator).Replace("\n", "<br/>");
+            return System.Net.WebUtility.HtmlEncode(GetSimpleText(validator)).Replace("\n", "<br/>");
         }
 
         public static string GetSimpleText(PU6Validator validator, RuleMessageType messageType)
