@@ -117,7 +117,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule {
 					if (monthId == monthTo)
 						dayTo = period.DateTo.Day;
 					else
-						dayTo = 31;
+						dayTo = DateTime.DaysInMonth(period.DateFrom.Year, monthId);
 
 					var isOkText = true;
 					var contributionRecord = contributions.Find(c => c.Month == monthId);
