@@ -10,7 +10,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 {
     public class RulePU6LSZLvsPU3 : IRuleLS
     {
-        private static List<int> monthsToCheck = Enumerable.Range(1, 12).ToList();
+        private List<int> monthsToCheck = Enumerable.Range(1, 12).ToList();
         private List<PU6DTO> newPU6Forms;
         private PU6ValidationContext _validationContext;
 
@@ -39,6 +39,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 
             if (PU6Validator.IsCheckFromRecontrol)
             {
+                monthsToCheck = Enumerable.Range(1, 12).ToList();
                 foreach (int y in lszl.OrderBy(f => f.Year).Select(f => f.Year).Distinct())
                 {
                     int yLocal = y;
@@ -51,7 +52,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             {
                 this.newPU6Forms = lszl.Where(pu6 => pu6.IsNew).ToList();
                 monthsToCheck = this.newPU6Forms.SelectMany(e => e.Contributions.Select(c => c.Month)).Distinct().ToList();
-                LSZL tempLszl = lszl.Where(f => f.Year == year && f.PayerId == this.newPU6Forms[0].PayerId).ToLSZLList();
+                LSZL tempLszl = lszl.Where(f => f.Year == year && (this.newPU6Forms.Count == 0 || f.PayerId == this.newPU6Forms[0].PayerId)).ToLSZLList();
                 int pu6Quarter = newPU6Forms.Count > 0 ? newPU6Forms[0].Quarter : tempLszl[0].Quarter;
                 ControlPU3(validationContext, tempLszl, year, pu6Quarter);
             }
@@ -184,7 +185,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             return false;
         }
 
-        private static List<ContributionDTO> GetContributions(List<PU6DTO> pu6Forms)
+        private List<ContributionDTO> GetContributions(List<PU6DTO> pu6Forms)
         {
             var contributions = new List<ContributionDTO>();
             foreach (PU6DTO pu6Form in pu6Forms)
