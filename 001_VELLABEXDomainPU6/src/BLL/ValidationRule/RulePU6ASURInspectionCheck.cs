@@ -24,6 +24,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 
         public bool Check(PU6ValidationContext validationContext, PayerPU6FormsProjection formsProjectionToCheck)
         {
+            Messages.Clear();
             IEnumerable<ASURInspectionCheck> inspectionCheckRes = validationContext.InspectionDb.GetASURInspectionsCheck(formsProjectionToCheck[0].PayerId);
             Dictionary<string,decimal> newPU6Data = new Dictionary<string,decimal>();
             string key="";
