@@ -57,7 +57,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                                                  ValidationMessages.VM_28_107003.Code, pack.Payer));
             }
 
-            if (pack.PU6Count != pack.PU6Forms.Count)
+            if (pack.PU6Count != (pack.PU6Forms == null ? 0 : pack.PU6Forms.Count))
                 Messages.Add(new RuleMessage(RuleMessageType.Other, ValidationMessages.VM_28_107004.Text,
                                              ValidationMessages.VM_28_107004.Code, pack.Payer));
 
