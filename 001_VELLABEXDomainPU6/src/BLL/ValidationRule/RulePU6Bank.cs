@@ -60,7 +60,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 
             if (currentBank != decimal.MinValue)
             {
-                assuredAssuranceForIDStatusFromASUR[validationContext.ReportingPeriods.CurrentRepotingPeriod.ReportYear] = currentBank;
+                assuredAssuranceForIDStatusFromASUR[rp.ReportYear] = currentBank;
             }
 
             PopulateBankWithMissedYears(assuredAssuranceForIDStatusFromASUR);
