@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using VELLABEX.Domain.Base;
 using VELLABEX.Domain.PU6.DTO;
 using VELLABEX.Domain.PU6.Helpers;
 
@@ -31,7 +32,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                 return true;
             }
 
-            var firstAP = pu6.ActivityPeriods.Find(a => a.DateFrom < pu6.Payer.GosRegDate);
+            var firstAP = pu6.ActivityPeriods.Find(a => !a.DateFrom.IsNullValue() && a.DateFrom < pu6.Payer.GosRegDate);
             if (firstAP != null)
             {
 	            Messages.Add(new RuleMessage(RuleMessageType.Other, String.Format(ValidationMessages.RegistrationPayer_113005.Text, firstAP.DateFrom.FormatDateToString(), firstAP.DateTo.FormatDateToString(), pu6.Year, pu6.Quarter, pu6.Payer.GosRegDate.FormatDateToString()),
