@@ -147,9 +147,9 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
 						{
 							// Плавающий Новый год (230-р)
 							var previousForms = context.PU6DB.GetPU6Forms(pu6.EnsuranceNum, pu6.PayerId, pu6.Year - 1)
-								.Where(f => f.ActivityTypeCode == pu6.ActivityTypeCode);
+								?.Where(f => f.ActivityTypeCode == pu6.ActivityTypeCode);
 							if (
-								previousForms.Where(
+								previousForms != null && previousForms.Where(
 									prevYearForm =>
 										prevYearForm.ActivityPeriods.Any(
 											a => a.DateTo.Month == 12 && a.DateTo.Day == 31))
