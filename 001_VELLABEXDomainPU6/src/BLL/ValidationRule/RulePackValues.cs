@@ -58,6 +58,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             {
                 if (p.Value.Count > 1)
                 {
+                    var isDuplicate = false;
                     foreach (var pu6 in p.Value)
                     {
                         foreach (var pu6a in p.Value)
@@ -72,10 +73,12 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                                 pu6.SpecialMark1 == pu6a.SpecialMark1 &&
                                 pu6.SpecialMark2 == pu6a.SpecialMark2)
                             {
-                                Messages.Add(new RuleMessage(RuleMessageType.Other, string.Format(ValidationMessages.PackValues_101001.Text, p.Key), ValidationMessages.PackValues_101001.Code, pack.Payer));
+                                isDuplicate = true;
                             }
                         }
                     }
+                    if (isDuplicate)
+                        Messages.Add(new RuleMessage(RuleMessageType.Other, string.Format(ValidationMessages.PackValues_101001.Text, p.Key), ValidationMessages.PackValues_101001.Code, pack.Payer));
                 }
             }
 
