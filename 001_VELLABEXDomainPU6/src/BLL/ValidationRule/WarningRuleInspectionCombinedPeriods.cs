@@ -31,9 +31,10 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
             Messages.Clear();
 
             List<Period> periods = pu6.ActivityPeriods.Select(p => new Period(p.DateFrom, p.DateTo)).ToList();
-            periods.ForEach(el =>
+            for (int i = 0; i < periods.Count; i++)
             {
-                foreach (var elt in periods.Where(elt => elt != el))
+                var el = periods[i];
+                foreach (var elt in periods.Skip(i + 1).Where(elt => elt != el))
                 {
                     if (elt.Combine(el))
                     {
@@ -43,7 +44,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                             pu6.Payer, pu6));
                     }
                 }
-            });
+            }
 
             return Messages.Count == 0;
         }
