@@ -238,7 +238,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule_Checker
 
         private bool CheckItsX(PU6DTO pu6, int yearNormHoursFrom, int yearNormHoursTo)
         {
-            var result = CheckIts(pu6, yearNormHoursFrom);
+            var result = CheckIts(pu6, yearNormHoursFrom) && !CheckIts(pu6, yearNormHoursTo);
             if (!result)
             {
                 Messages.Add(new RuleMessage(RuleMessageType.Other,
