@@ -13,7 +13,7 @@ namespace VELLABEX.Domain.PU6.DAL.Cache
         {
             get
             {
-                return _pu3Cache ?? (new Cache<string, List<PU3Form>>());
+                return _pu3Cache ?? (_pu3Cache = new Cache<string, List<PU3Form>>());
             }
         }
     }
