@@ -102,10 +102,10 @@ namespace VELLABEX.Domain.PU6.DTO
 			VELLABEXPayerDTO payer = (VELLABEXPayerDTO)this.MemberwiseClone();
 			payer.Statuses = new List<PayerStatusDTO>();
 			//Клонируем статусы плательщика
-			payer.Statuses.AddRange(this.Statuses.Select(s=>s.Clone()));
+			payer.Statuses.AddRange((this.Statuses ?? new List<PayerStatusDTO>()).Select(s=>s.Clone()));
 			//Клонируем подразделения плательщика
 			payer.SubDivisionList = new List<PayerSubdivisionDTO>();
-			payer.SubDivisionList.AddRange(this.SubDivisionList.Select(s => s.Clone()));
+			payer.SubDivisionList.AddRange((this.SubDivisionList ?? new List<PayerSubdivisionDTO>()).Select(s => s.Clone()));
 			return payer;
 
 		}
