@@ -41,8 +41,7 @@ namespace VELLABEX.Domain.PU6.Helpers
         var combinedInspections = new List<Inspection>();
         foreach (var insp in inspections)
         {
-          // An inspection already handled as the earlier side of a crossing is not processed again
-          // as the later side.
+          // An inspection already handled as the later side of a crossing is not processed again.
           if (combinedInspections.Count(a => a.InspectionId == insp.InspectionId) > 0) continue;
           // Only crossing audits with a strictly earlier act date are trimmed, so an inspection
           // never trims itself.
@@ -58,7 +57,6 @@ namespace VELLABEX.Domain.PU6.Helpers
                 ci.PU6Forms.Remove(form);
               }
             }
-            combinedInspections.Add(ci);
           }
           combinedInspections.Add(insp);
         }
@@ -98,7 +96,7 @@ namespace VELLABEX.Domain.PU6.Helpers
           form.ActivityPeriods = form.ActivityPeriods.Where(p => p.DateFrom <= inspection.PeriodTo).ToList();
           foreach (var period in form.ActivityPeriods)
           {
-            if (period.DateFrom < newInspDateTo && period.DateTo > newInspDateTo)
+            if (period.DateFrom <= newInspDateTo && period.DateTo > newInspDateTo)
               period.DateTo = newInspDateTo;
           }
           // Year*12+Month orders months as one number: March 2014 gives 24171, which is above
