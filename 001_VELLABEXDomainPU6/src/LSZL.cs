@@ -55,7 +55,7 @@ namespace VELLABEX.Domain.PU6
         public LSZL(IEnumerable<PU6DTO> list)
             : base(new List<PU6DTO>())
         {
-            if (list == null) return;
+            if (list == null || !list.Any()) return;
 
             Person = list.First().Person; //данные аутентификации
             
