@@ -21,7 +21,8 @@ namespace VELLABEX.Nabivalka.Common.CustomPrintModule.PrintBlocks
             drawFormat.Alignment = StringAlignment.Far;
             var rect = new RectangleF(Rectangle.Left - 30, Rectangle.Top, Rectangle.Width, Rectangle.Height);
             g.DrawString(string.Format("Страница {0} из {1}", codes[CodeEnum.PageNumber], codes[CodeEnum.PageCount]),
-                font, new SolidBrush(Color.Black), rect, drawFormat);
+                font, Brushes.Black, rect, drawFormat);
+            drawFormat.Dispose();
         }
     }
 }
