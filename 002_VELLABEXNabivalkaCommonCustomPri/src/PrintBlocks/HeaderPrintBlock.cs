@@ -17,11 +17,14 @@ namespace VELLABEX.Nabivalka.Common.CustomPrintModule.PrintBlocks
 
         public override void Draw(Graphics g, Dictionary<CodeEnum, string> codes)
         {
-            var drawFormat = new StringFormat();
-            drawFormat.Trimming = StringTrimming.Word;
-            drawFormat.FormatFlags = StringFormatFlags.NoWrap;
-            drawFormat.Alignment = StringAlignment.Far;
-            g.DrawString(Text, font, new SolidBrush(Color.Black), Rectangle, drawFormat);
+            using (var drawFormat = new StringFormat())
+            using (var brush = new SolidBrush(Color.Black))
+            {
+                drawFormat.Trimming = StringTrimming.Word;
+                drawFormat.FormatFlags = StringFormatFlags.NoWrap;
+                drawFormat.Alignment = StringAlignment.Far;
+                g.DrawString(Text, font, brush, Rectangle, drawFormat);
+            }
         }
     }
 }
