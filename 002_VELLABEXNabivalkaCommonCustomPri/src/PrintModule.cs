@@ -15,9 +15,9 @@ namespace VELLABEX.Nabivalka.Common.CustomPrintModule
 
         public void InstallPrintProperties(PrintPreviewDialog printPreviewDialog, PrintDialog printDialog, PrintDocument printDocument)
         {
-            printDialog = new PrintDialog();
-            printDocument = new PrintDocument();
-            printPreviewDialog = new PrintPreviewDialog();
+            printDialog = printDialog ?? new PrintDialog();
+            printDocument = printDocument ?? new PrintDocument();
+            printPreviewDialog = printPreviewDialog ?? new PrintPreviewDialog();
             printDialog.Document = printDocument;
             printDialog.UseEXDialog = true;
             printPreviewDialog.AutoScrollMargin = new Size(0, 0);
@@ -95,7 +95,7 @@ namespace VELLABEX.Nabivalka.Common.CustomPrintModule
                 foreach (DataGridViewRow item in printableDgv.Rows)
                 {
                     printableDgv.Columns["ISLEADER"].Visible = true;
-                    if (item.Cells["ISLEADER"].Value.ToString() == "1")
+                    if (item.Index > 0 && item.Cells["ISLEADER"].Value.ToString() == "1")
                         item.Cells["ISLEADER"].Value = "+";
                 }
             }
@@ -104,7 +104,7 @@ namespace VELLABEX.Nabivalka.Common.CustomPrintModule
                 printableDgv.Columns["ACTIVITYTYPECODE_BYUSE"].Visible = true;
                 foreach (DataGridViewRow item in printableDgv.Rows)
                 {
-                    if (item.Cells["ACTIVITYTYPECODE_BYUSE"].Value.ToString() == "1")
+                    if (item.Index > 0 && item.Cells["ACTIVITYTYPECODE_BYUSE"].Value.ToString() == "1")
                         item.Cells["ACTIVITYTYPECODE_BYUSE"].Value = "+";
                 }
             }
