@@ -112,6 +112,9 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                     insert into tblPU6 (PU6Id, PU6PackId, PU6Type, EnsuranceNum, LName, Year, Quarter, Tariff) values
                     (1, NULL, 'И', '3010190A001PB1', 'ИВАНОВ', 2025, 3, 9.0), (2, 7, 'К', '3020290B002PB2', 'ПЕТРОВ', 2025, 1, 6.0);");
                 TestDatabase.Create(Path.Combine(db.Folder, "pu6_install.sqlite3"));
+                // an old copy and its backup left by earlier upgrades
+                File.WriteAllText("pu6_old.sqlite3", "");
+                File.WriteAllText("pu6_old.sqlite3.bak", "");
 
                 DatabaseChecking.UpgradeToNewVersion();
 

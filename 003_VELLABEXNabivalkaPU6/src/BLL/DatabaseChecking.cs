@@ -54,7 +54,8 @@ namespace VELLABEX.Nabivalka.PU6.BLL
 			{
 				if(File.Exists(databaseOldName))
 				{
-					File.Move(databaseOldName, databaseOldNameBackup);
+					File.Copy(databaseOldName, databaseOldNameBackup, true);
+					File.Delete(databaseOldName);
 				}
 				File.Move(databaseName, databaseOldName);
 				File.Move(databaseInstallName, databaseName);
