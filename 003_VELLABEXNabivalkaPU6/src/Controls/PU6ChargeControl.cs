@@ -165,7 +165,8 @@ namespace VELLABEX.Nabivalka.PU6.Controls
             else
             {
                 // Runs once no editable month remains at or below the cursor.
-                tbContribution.Focus();
+                if (tbContribution.Enabled) tbContribution.Focus();
+                else SelectSaveButton?.Invoke(this, EventArgs.Empty);
             }
         }
 
