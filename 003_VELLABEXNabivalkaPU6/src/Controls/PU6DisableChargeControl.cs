@@ -65,6 +65,11 @@ namespace VELLABEX.Nabivalka.PU6.Controls
                 dgvAccruals.ReadOnly = true;
                 tbContribution.ReadOnly = true;
             }
+            else
+            {
+                dgvAccruals.ReadOnly = false;
+                tbContribution.ReadOnly = false;
+            }
             // Charges[12] is the totals item, so Bind needs at least 13 charges or the index
             // throws. N2 gives two decimals with group separators for the current culture, e.g.
             // 1234.5 becomes 1,234.50 under en-US. These two boxes are filled only here.
