@@ -122,8 +122,8 @@ namespace VELLABEX.Nabivalka.PU6.Controls
         private void RefreshView(PersonDTO person)
         {
             tbEnsuranceNumber.Text = person.EnsuranceNumber;
-            tbLastName.Text = person.FirstName;
-            tbFirstName.Text = person.LastName;
+            tbLastName.Text = person.LastName;
+            tbFirstName.Text = person.FirstName;
             tbMiddleName.Text = person.MiddleName;
         }
 
