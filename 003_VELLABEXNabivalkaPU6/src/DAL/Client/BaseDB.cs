@@ -96,7 +96,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             DateTime dt;
 
             object objectDate = command.ExecuteScalar();
-            if (objectDate == DBNull.Value)
+            if (objectDate == null || objectDate == DBNull.Value)
                 dt = BaseDTO.DateTime_NullValue;
             else
                 dt = (DateTime)objectDate;
