@@ -13,9 +13,11 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         {
             List<string> result = new List<string>();
 
-            SQLiteDataReader reader = command.ExecuteReader();
-            while (reader.Read())
-                result.Add(reader.GetValue(0).ToString());
+            using (SQLiteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                    result.Add(reader.GetValue(0).ToString());
+            }
 
             return result;
         }
