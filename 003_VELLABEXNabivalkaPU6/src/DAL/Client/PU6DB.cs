@@ -527,6 +527,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             catch (Exception)
             {
                 transaction.Rollback();
+                throw;
             }
 
             foreach (var pu6Id in pu6Ids)
