@@ -74,8 +74,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                     return chiefFIO;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error("Ошибка при чтении ФИО руководителя!", ex);
                 return null;
             }
 
@@ -96,8 +97,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                     return phone;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error("Ошибка при чтении телефона!", ex);
                 return null;
             }
 
@@ -123,8 +125,9 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
                     return pu6ParamsDTO;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error("Ошибка при чтении параметров!", ex);
                 return null;
             }
 
