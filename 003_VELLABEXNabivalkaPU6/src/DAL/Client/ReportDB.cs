@@ -54,7 +54,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
         public void DeleteAllReports()
         {
             var conn = GetConnection();
-            var tx = conn.BeginTransaction();
+            using var tx = conn.BeginTransaction();
             try
             {
                 DeleteAllReports(conn, tx);
@@ -123,7 +123,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             
             using (var cmd = new SQLiteCommand(selectCount, GetConnection()))
             {
-                var reader = cmd.ExecuteReader();
+                using var reader = cmd.ExecuteReader();
                 if (reader.Read())
                 {
                     count = reader.IsDBNull(0) ? -1 : reader.GetInt32(0);
