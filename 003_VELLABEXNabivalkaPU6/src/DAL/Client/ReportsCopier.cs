@@ -229,7 +229,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.Client
             
             using (var cmd = new SQLiteCommand(sql, reportsConnection))
             {
-                var reader = cmd.ExecuteReader();
+                using var reader = cmd.ExecuteReader();
                 if (reader.Read())
                 {
                     count = reader.IsDBNull(0) ? -1 : reader.GetInt32(0);
