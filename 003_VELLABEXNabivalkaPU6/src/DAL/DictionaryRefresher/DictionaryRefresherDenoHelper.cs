@@ -93,6 +93,12 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
             {
                 var tariffInNewReal = contrib.Tariff / 100M;
                 contrib.PaymentSum = DivideBy10000(contrib.PaymentSum);
+                if (contrib.Tariff == decimal.MinValue || contrib.Tariff == 0M || contrib.PaymentSum <= 0M)
+                {
+                    contrib.ContributionSum = DivideBy10000(contrib.ContributionSum);
+                    PersistTblPU6ContributionChangesToDb(conn, tx, contrib);
+                    continue;
+                }
                 var tentativeTotal = tariffInNewReal * contrib.PaymentSum;
                 if (tentativeTotal >= 0.01M)
                 {
@@ -286,7 +292,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
         {
             if (value == decimal.MinValue)
                 return value;
-            var decnote = Math.Round(value / 10000, 2);
+            var decnote = Math.Round(value / 10000, 2, MidpointRounding.AwayFromZero);
             if (decnote == 0.0M && value != 0.0M)
             {
                 // Если сумма не нулевая, но после округления обнулилась - ставим минимальную копейку нужного знака.
