@@ -45,7 +45,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
         {
             // Only an OK result with a non-null selection changes the view model; a cancelled or
             // empty pick leaves it as it was.
-            Forms.PersonsForm form = new Forms.PersonsForm(true);
+            using (Forms.PersonsForm form = new Forms.PersonsForm(true))
             if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 PersonDTO person = form.SelectedPerson;
@@ -69,7 +69,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
 
         private void PU6CommonInformationControl_ChooseProfession(object sender, EventArgs e)
         {
-            Forms.ChooseProfessionForm form = new Forms.ChooseProfessionForm(this.viewModel.Year, this.viewModel.Quarter);
+            using (Forms.ChooseProfessionForm form = new Forms.ChooseProfessionForm(this.viewModel.Year, this.viewModel.Quarter))
             if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 Model.PU6ProfessionModel profession = form.SelectedProfession;
