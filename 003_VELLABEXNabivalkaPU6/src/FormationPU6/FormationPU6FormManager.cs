@@ -134,6 +134,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
                 form.Bind(viewModel);
 
                 form.ShowDialog();
+                form.Dispose();
 
                 if (isClose)
                 {
@@ -152,6 +153,7 @@ namespace VELLABEX.Nabivalka.PU6.FormationPU6
                 chargeStepForm.Bind(viewModel);
 
                 chargeStepForm.ShowDialog();
+                chargeStepForm.Dispose();
             }
         }
 
