@@ -86,9 +86,9 @@ namespace VELLABEX.Nabivalka.PU6.Model {
         public object Clone()
         {
             PU6ProfessionModel newPU6Profession = (PU6ProfessionModel)MemberwiseClone();
-            newPU6Profession.Profession = (ProfessionDTO) Profession.Clone();
+            newPU6Profession.Profession = Profession != null ? (ProfessionDTO) Profession.Clone() : null;
 
-            if (Profession.ProfessionDetail != null) {
+            if (Profession != null && Profession.ProfessionDetail != null) {
                 newPU6Profession.Profession.ProfessionDetail = (ProfessionDetailDTO) Profession.ProfessionDetail.Clone();
             }
             
