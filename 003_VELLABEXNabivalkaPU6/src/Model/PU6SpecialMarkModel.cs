@@ -79,6 +79,8 @@ namespace VELLABEX.Nabivalka.PU6.Model
                             markParts[i] += " " + nextPart;
                         }
                     }
+                    if (!string.IsNullOrEmpty(resultString))
+                        resultString += "\n";
                     resultString += string.Join(" ", markParts.ToArray());
                 }
             }
