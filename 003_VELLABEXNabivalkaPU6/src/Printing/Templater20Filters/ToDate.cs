@@ -28,7 +28,7 @@ namespace VELLABEX.Nabivalka.PU6.Printing.Templater20Filters
     {
         public string Filter(string value)
         {
-            var   numberValue = Convert.ToDecimal(value.Replace(".", ","));
+            var   numberValue = Convert.ToDecimal(value.Replace(".", ","), CultureInfo.CreateSpecificCulture("ru-RU"));
 
             return numberValue == decimal.MinValue ? "&nbsp" :
                      numberValue.ToString("N2", CultureInfo.CreateSpecificCulture("ru-RU"));
