@@ -32,11 +32,12 @@ namespace VELLABEX.Nabivalka.PU6
     /// </summary>
     private static BrowserPrintSettings SetBrowserPrintHeaderAndFooterRegistryKeys(BrowserPrintSettings printSettings)
     {
+      RegistryKey key = null;
       try
       {
         var savedPrintSettings = new BrowserPrintSettings();
         var subKeyPath = "Software\\\\Microsoft\\\\Internet Explorer\\\\PageSetup";
-        var key = Registry.CurrentUser.OpenSubKey(subKeyPath, true);
+        key = Registry.CurrentUser.OpenSubKey(subKeyPath, true);
         if (key == null)
         {
           key = Registry.LocalMachine.OpenSubKey(subKeyPath, true);
@@ -47,9 +48,9 @@ namespace VELLABEX.Nabivalka.PU6
         var currentFooter = key.GetValue("footer");
         if (currentFooter != null) savedPrintSettings.Footer = currentFooter.ToString();
         var currentMarginTop = key.GetValue("margin_top");
-        if (currentMarginTop != "0.55") savedPrintSettings.Margin_top = currentMarginTop.ToString();
+        if (currentMarginTop != null) savedPrintSettings.Margin_top = currentMarginTop.ToString();
         var currentMarginBottom = key.GetValue("margin_bottom");
-        if (currentMarginTop != "0.7") savedPrintSettings.Margin_bottom = currentMarginBottom.ToString();
+        if (currentMarginBottom != null) savedPrintSettings.Margin_bottom = currentMarginBottom.ToString();
 
         key.SetValue("header", printSettings.Header);
         key.SetValue("footer", printSettings.Footer);
@@ -63,6 +64,10 @@ namespace VELLABEX.Nabivalka.PU6
       {
         Program.Log.Error(ex);
         return new BrowserPrintSettings();
+      }
+      finally
+      {
+        if (key != null) key.Close();
       }
     }
 
