@@ -37,29 +37,32 @@ namespace VELLABEX.Nabivalka.PU6.Utils
         public static bool UnloadPack(PackDTO pack)
         {
             DirectoryInfo dir = GetLastDirectory();
-            var frmDlgFolder = new FolderBrowserDialog();
-            frmDlgFolder.ShowNewFolderButton = false;
-            frmDlgFolder.Description = "Выберите папку для выгрузки пачек";
-            frmDlgFolder.SelectedPath = dir.FullName;
-            if (frmDlgFolder.ShowDialog() == DialogResult.OK)
+            using (var frmDlgFolder = new FolderBrowserDialog())
             {
-                LastDirectoryPath = frmDlgFolder.SelectedPath;
-                if (IsExistPackFileWithSuchNumber(pack, LastDirectoryPath))
+                frmDlgFolder.ShowNewFolderButton = false;
+                frmDlgFolder.Description = "Выберите папку для выгрузки пачек";
+                frmDlgFolder.SelectedPath = dir.FullName;
+                if (frmDlgFolder.ShowDialog() == DialogResult.OK)
                 {
-                    if (MessageBox.Show("В папке, куда выгружаются пачки, уже содержатся пачки с такими же номерами.\r\nВы действительно хотите перезаписать эти пачки?", "Внимание", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
+                    LastDirectoryPath = frmDlgFolder.SelectedPath;
+                    if (IsExistPackFileWithSuchNumber(pack, LastDirectoryPath))
                     {
-                        return false;
+                        if (MessageBox.Show("В папке, куда выгружаются пачки, уже содержатся пачки с такими же номерами.\r\nВы действительно хотите перезаписать эти пачки?", "Внимание", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
+                        {
+                            return false;
+                        }
                     }
-                }
-                string fileName = GetFileName(pack);
-                string filePath = string.Format("{0}\\{1}", LastDirectoryPath, fileName);
-                var text = PU6PackConverter.PU6PackToText(pack);
-                File.WriteAllText(filePath, text, Encoding.GetEncoding("windows-1251"));
-                string resultMessage = string.Format("Пачка выгружена в каталог {0}\r\n{1}", LastDirectoryPath, fileName);
+                    string fileName = GetFileName(pack);
+                    string filePath = string.Format("{0}\\{1}", LastDirectoryPath, fileName);
+                    var text = PU6PackConverter.PU6PackToText(pack);
+                    File.WriteAllText(filePath, text, Encoding.GetEncoding("windows-1251"));
+                    string resultMessage = string.Format("Пачка выгружена в каталог {0}\r\n{1}", LastDirectoryPath, fileName);
 
-                MessageBox.Show(resultMessage, "Выгрузка пачки", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(resultMessage, "Выгрузка пачки", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return true;
+                }
             }
-            return true;
+            return false;
         }
 
         public static bool IsUnload(IEnumerable<PackDTO> packs, string unloadDirectoryName)
