@@ -18,7 +18,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
 
                 SQLiteCommand cmd = _dbConnection.CreateCommand();
                 cmd.CommandType = System.Data.CommandType.Text;
-                cmd.CommandText = @"PRAGMA journal_mode = OFF;";
+                cmd.CommandText = @"PRAGMA journal_mode = DELETE;";
                 cmd.ExecuteNonQuery();
 
                 using (SQLiteTransaction trans = _dbConnection.BeginTransaction())
@@ -31,6 +31,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
 
                     trans.Commit();
                 }
+                cmd.Dispose();
             }
             catch (Exception ex)
             {
@@ -150,6 +151,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Int32, payer.IsConclusion));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblAvgSalary(List<TBLAVERAGESALARY> avgSalaryData)
@@ -165,6 +167,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Currency, avgSalary.Value));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblVELLABEXReport(List<TBLPPSREPORT> vellabexReportData)
@@ -192,6 +195,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.DateTime, vellabexReport.VELLABEXReportUnloadDate));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblVELLABEXReportRow(List<TBLPPSREPORTROW> vellabexReportRowData)
@@ -242,6 +246,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.String, vellabexReportRow.CertificationOrderNum));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblVELLABEXReply(List<TblVELLABEXReply> vellabexReplyData)
@@ -259,6 +264,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.DateTime, vellabexReply.FormDate));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
             
             private void WriteTblVELLABEXReplyMessage(List<TBLPPSREPLYMESSAGE> vellabexReplyMessageData)
@@ -274,6 +280,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.String, vellabexReplyMessage.Message));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblPU6Pack(List<TBLPU6PACK> pu6PackData)
@@ -307,6 +314,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Currency, pu6Pack.ASURPaidMonth3));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblASURPaid(List<TBLASURPAID> asurPaidData)
@@ -327,6 +335,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.DateTime, asurPaid.EditDate));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblPU6(List<tblPU6> pu6Data)
@@ -376,6 +385,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Int16, pu6.ByConclusion));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblActivityPeriod(List<TBLPU6ACTIVITYPERIOD> actPeriodData)
@@ -412,6 +422,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Int16, actPeriod.IsCancel));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblContribution(List<TBLPU6CONTRIBUTION> contribData)
@@ -433,6 +444,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.Decimal, contrib.Tariff));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
             private void WriteTblPU6Person(List<TBLPU6PERSON> personData)
@@ -450,6 +462,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                     insertSQL.Parameters.Add(CreateParam(System.Data.DbType.String, person.MName));
                     insertSQL.ExecuteNonQuery();
                 }
+                insertSQL.Dispose();
             }
 
         #endregion
@@ -463,7 +476,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 List<long> reportNumsList = new List<long>();
                 using (SQLiteCommand selectSQL = new SQLiteCommand("select VELLABEXReportId from tblVELLABEXReport", _dbConnection))
                 {
-                    SQLiteDataReader sqlite_datareader = selectSQL.ExecuteReader();
+                    using (SQLiteDataReader sqlite_datareader = selectSQL.ExecuteReader())
                     while (sqlite_datareader.Read())
                     {
                         reportNumsList.Add((long)sqlite_datareader.GetDecimal(0));
@@ -482,9 +495,11 @@ namespace VELLABEX.Nabivalka.PU6.Utils
 
             private void UpdateComplexDoctorCodeForReportRows()
             {
-                SQLiteCommand cmd = _dbConnection.CreateCommand();
-                cmd.CommandText = @"update tblVELLABEXReportRow set ComplexDoctorCode = null where ComplexDoctorCode = 0;";
-                cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = _dbConnection.CreateCommand())
+                {
+                    cmd.CommandText = @"update tblVELLABEXReportRow set ComplexDoctorCode = null where ComplexDoctorCode = 0;";
+                    cmd.ExecuteNonQuery();
+                }
             }
 
             private void UpdateOkrbProfessionSubCodeForReportRows()
@@ -492,6 +507,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 SQLiteCommand cmd = _dbConnection.CreateCommand();
                 cmd.CommandText = @"update tblVELLABEXReportRow set SubCode = 0 where professionId is not null and subCode is null;";
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
             }
 
         #endregion
@@ -502,6 +518,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 SQLiteCommand cmd = _dbConnection.CreateCommand();
                 cmd.CommandText = $"update {destTable} set tariff = round(tariff, 1);";
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
             }
 
             private void ClearTable(SQLiteCommand cmd, string tblName)
@@ -517,6 +534,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = @"update tblPU6 set isOkrb = 0 where PPSProfessionId is not null;";
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
             }
 
             private void ClearPU6Params()
@@ -524,6 +542,7 @@ namespace VELLABEX.Nabivalka.PU6.Utils
                 SQLiteCommand cmd = _dbConnection.CreateCommand();
                 cmd.CommandText = @"update tblPU6Param set Phone = null, DefaultPU6Type = null, DefaultYear = null, DefaultQuarter = null, ChiefFIO = null;";
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
             }
 
             private SQLiteParameter CreateParam(System.Data.DbType inputType, object inValue)
