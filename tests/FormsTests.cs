@@ -200,6 +200,10 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                 viewModel.EnsuranceNumber = "3999999X999PB9";
                 Assert.False(viewModel.CheckPosibilityGoToChargeStep());
                 Assert.Contains("в журнале ЗЛ не найден", viewModel.GetAllErrors());
+
+                viewModel.ActivityPeriods[1].DateFrom = new DateTime(2025, 3, 1);
+                Assert.False(viewModel.CheckPosibilityGoToChargeStep());
+                Assert.Contains("Период деятельности выходит за границы текущего квартала.", viewModel.GetAllErrors());
             }
         }
 

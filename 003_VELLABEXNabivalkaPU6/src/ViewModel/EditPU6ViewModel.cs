@@ -918,7 +918,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
         {
             if (Year > 0 && Quarter >0)
             {
-                DateTime startQuartalDateTime = new DateTime(Year, 1, 1);
+                DateTime startQuartalDateTime = new DateTime(Year, 1, 1).AddMonths(3 * (Quarter - 1));
                 DateTime endQuartalDateTime = new DateTime(Year, 1, 1);
 
                 endQuartalDateTime = endQuartalDateTime.AddMonths(3 * Quarter);
@@ -1295,6 +1295,12 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     Extra22Access = false;
                 }
 
+                if (!dictionaryRuleForExtra2.ContainsKey(activityTypeCode))
+                {
+                    Extra2TypeForm = Extra2Type.Nothing;
+                    Extra21Access = false;
+                    Extra22Access = false;
+                }
                 if (dictionaryRuleForExtra2.ContainsKey(activityTypeCode))
                 {
                     Extra2Type extra2TypeTemp = (Extra2Type)dictionaryRuleForExtra2[activityTypeCode];
