@@ -56,18 +56,20 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
 
             var directoryPath = "";
             var lastDirectory = PU6PackUnloader.GetLastDirectory();
-            var dialog = new FolderBrowserDialog();
-            dialog.ShowNewFolderButton = false;
-            dialog.Description = @"Выберите папку для выгрузки пачек";
-            if (lastDirectory != null) dialog.SelectedPath = lastDirectory.FullName;
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (var dialog = new FolderBrowserDialog())
             {
-                directoryPath = dialog.SelectedPath;
-                PU6PackUnloader.LastDirectoryPath = dialog.SelectedPath;
-                if (!PU6PackUnloader.IsUnload(packDtoList, dialog.SelectedPath)) return false;
+                dialog.ShowNewFolderButton = false;
+                dialog.Description = @"Выберите папку для выгрузки пачек";
+                if (lastDirectory != null) dialog.SelectedPath = lastDirectory.FullName;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    directoryPath = dialog.SelectedPath;
+                    PU6PackUnloader.LastDirectoryPath = dialog.SelectedPath;
+                    if (!PU6PackUnloader.IsUnload(packDtoList, dialog.SelectedPath)) return false;
+                }
+                else
+                    return false;
             }
-            else
-                return false;
             var db = new PackDB();
             db.SavePacks(packDtoList);
             var flag = PU6PackUnloader.UnloadPacks(packDtoList, directoryPath);
