@@ -51,6 +51,8 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                 var bad = NewPerson("3010190A001PB", "ИВАНОВ", "ИВАН", null);
                 Assert.False(bad.SaveEnabled);
                 Assert.NotEmpty(bad["EnsuranceNum"]);
+                bad.EnsuranceNum = "3020290B002PB1";
+                Assert.False(bad.SaveEnabled);
                 bad.EnsuranceNum = "3020290B002PB9";
                 Assert.True(bad.SaveEnabled);
                 bad.FirstName = "ИВАН2";

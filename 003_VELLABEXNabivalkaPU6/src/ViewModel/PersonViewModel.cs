@@ -190,6 +190,7 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                 else
                 {
                     AddError("EnsuranceNum", "Неверный формат страхового номера.");
+                    allIsCorrect = false;
                 }
             }
             else
