@@ -39,14 +39,17 @@ namespace VELLABEX.Nabivalka.PU6
         RedirectStandardOutput = true,
         Arguments = "x wkhtmltopdf.7z"
       };
-      var process = Process.Start(startInfo);
-      // Waits for 7za to finish, then reads both redirected streams in full and logs them.
-      process.WaitForExit();
-      var errors = process.StandardError.ReadToEnd();
-      var output = process.StandardOutput.ReadToEnd();
+      using (var process = Process.Start(startInfo))
+      {
+        // Reads both redirected streams in full while 7za runs, waits for it to finish and logs them.
+        var errorsTask = process.StandardError.ReadToEndAsync();
+        var output = process.StandardOutput.ReadToEnd();
+        var errors = errorsTask.Result;
+        process.WaitForExit();
 
-      _log.Info(output);
-      _log.Info(errors);
+        _log.Info(output);
+        _log.Info(errors);
+      }
     }
   }
 }
