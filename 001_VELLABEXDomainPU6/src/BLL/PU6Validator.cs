@@ -85,13 +85,7 @@ namespace VELLABEX.Domain.PU6.BLL
             }
             catch (PersonMissingException ex)
             {
-                ErrorMessages.Add(new RuleMessage(
-                                      RuleMessageType.Other,
-                                      string.Format(ValidationMessages.pu1_110001.Text, ex.Message),
-                                      ValidationMessages.pu1_110001.Code,
-                                      pack.Payer,
-                                      ex.PU6)
-                    );
+                AddPersonMissingMessage(pack, ex);
 
                 return false;
             }
@@ -138,13 +132,7 @@ namespace VELLABEX.Domain.PU6.BLL
                     }
                     catch (PersonMissingException ex)
                     {
-                        ErrorMessages.Add(new RuleMessage(
-                                              RuleMessageType.Other,
-                                              string.Format(ValidationMessages.pu1_110001.Text, ex.Message),
-                                              ValidationMessages.pu1_110001.Code,
-                                              pack.Payer,
-                                              ex.PU6)
-                            );
+                        AddPersonMissingMessage(pack, ex);
                         result = false;
                     }
                 }
@@ -156,6 +144,20 @@ namespace VELLABEX.Domain.PU6.BLL
                 result = CheckPayerPU6Forms(PayerPU6StateProjection) && result;
 
             return result;
+        }
+
+        /// <summary>
+        /// Сообщение об отсутствующем ЗЛ пачки
+        /// </summary>
+        private void AddPersonMissingMessage(PackDTO pack, PersonMissingException ex)
+        {
+            ErrorMessages.Add(new RuleMessage(
+                                  RuleMessageType.Other,
+                                  string.Format(ValidationMessages.pu1_110001.Text, ex.Message),
+                                  ValidationMessages.pu1_110001.Code,
+                                  pack.Payer,
+                                  ex.PU6)
+                );
         }
 
         /// <summary>
@@ -267,13 +269,7 @@ namespace VELLABEX.Domain.PU6.BLL
                 }
                 catch (PersonMissingException ex)
                 {
-                    ErrorMessages.Add(new RuleMessage(
-                        RuleMessageType.Other,
-                        string.Format(ValidationMessages.pu1_110001.Text, ex.Message),
-                        ValidationMessages.pu1_110001.Code,
-                        pack.Payer,
-                        ex.PU6)
-                        );
+                    AddPersonMissingMessage(pack, ex);
 
                     return false;
                 }
