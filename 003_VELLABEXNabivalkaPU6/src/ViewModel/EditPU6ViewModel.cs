@@ -1295,12 +1295,6 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                     Extra22Access = false;
                 }
 
-                if (!dictionaryRuleForExtra2.ContainsKey(activityTypeCode))
-                {
-                    Extra2TypeForm = Extra2Type.Nothing;
-                    Extra21Access = false;
-                    Extra22Access = false;
-                }
                 if (dictionaryRuleForExtra2.ContainsKey(activityTypeCode))
                 {
                     Extra2Type extra2TypeTemp = (Extra2Type)dictionaryRuleForExtra2[activityTypeCode];
@@ -1346,6 +1340,12 @@ namespace VELLABEX.Nabivalka.PU6.ViewModel
                             default:break;
                         }
                     }
+                }
+                else
+                {
+                    Extra2TypeForm = Extra2Type.Nothing;
+                    Extra21Access = false;
+                    Extra22Access = false;
                 }
             }
         }
