@@ -74,5 +74,21 @@ update tblPU6 set SpecialMark1 = '2/1/-/-/2/-/-', SpecialMark2 = 'НЕТ' where 
                 Assert.Single(text.Split('\n'), l => l.Contains("I(2)» (НЕТ)"));
             }
         }
+
+        [Fact]
+        public void ARejectionFormDoesNotTurnOffTheMarkAndProfessionListCheckOfTheFormsAfterIt()
+        {
+            using (var db = new TestDatabase())
+            {
+                db.Execute(Data + @"
+update tblPU6 set PU6Type = 'О' where PU6Id = 1;
+update tblPU6 set IsOKRB = 1, ProfessionId = 1 where PU6Id = 2;");
+                var checker = new PU6FormsChecker();
+
+                checker.Check(new PU6DB().GetUnpackedPU6Forms().OrderBy(f => f.PU6Id).ToList());
+
+                Assert.Contains("допускается указывать значение 2 в реквизите «Справочник профессий", checker.Rows.Single(r => r.PersonName == "ПЕТРОВ П.П.").ErrorText);
+            }
+        }
     }
 }

@@ -45,6 +45,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         public bool Check(IPU6ValidationContextBase c, PU6DTO pu6)
         {
             Messages = new List<RuleMessage>();
+            _isRule103008Ignored = false;
 
             if (!pu6.IsVELLABEX)
             {
