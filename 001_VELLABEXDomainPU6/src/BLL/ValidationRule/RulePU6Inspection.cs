@@ -40,11 +40,9 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
         private void Check(PU6DTO pu6, Inspection insp)
         {
             var inspectionForm = InspectionHelpers.GetFormFromInspection(pu6, insp);
-            if (inspectionForm == null)
-                return;
-
             var pu6Periods = GetPU6PeriodsInsideInspPeriod(pu6, insp);
-            var inspPeriods = inspectionForm.ActivityPeriods.Select(ap => new Period(ap.DateFrom, ap.DateTo)).ToList();
+            if (inspectionForm == null && pu6Periods.Count == 0)
+                return;
 
             if (!PU6HasSomeCorrespondingInspForm(inspectionForm, pu6Periods))
             {
@@ -54,6 +52,7 @@ namespace VELLABEX.Domain.PU6.BLL.ValidationRule
                 return;
             }
 
+            var inspPeriods = inspectionForm.ActivityPeriods.Select(ap => new Period(ap.DateFrom, ap.DateTo)).ToList();
             ComparePU6PeriodsWithInspPeriods(pu6Periods, inspPeriods, pu6, insp);
             CompareInspPeriodsWithPu6Periods(pu6Periods, inspPeriods, pu6, insp);
 
