@@ -38,7 +38,7 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                 AddTable(zip, "TBLPPSREPORT", new TBLPPSREPORT { VELLABEXReportId = 5, PayerId = 100, StartDate = Day });
                 AddTable(zip, "TBLPPSREPORTROW", new TBLPPSREPORTROW { VELLABEXReportRowId = 50, OrderNum = 1, VELLABEXReportId = 5, VELLABEXProfessionId = 1, RowType = "NEW", IsOKRBProfession = false, ComplexDoctorCode = "0" });
                 AddTable(zip, "TblVELLABEXReply", new TblVELLABEXReply { VELLABEXReplyId = 7, VELLABEXReportId = 5, VELLABEXStatus = 5, PayerId = 100, FormDate = Day });
-                AddTable<TBLPPSREPLYMESSAGE>(zip, "TBLPPSREPLYMESSAGE");
+                AddTable(zip, "TBLPPSREPLYMESSAGE", new TBLPPSREPLYMESSAGE { VELLABEXReplyId = 7, VELLABEXRowId = 50, Message = "А." }, new TBLPPSREPLYMESSAGE { VELLABEXReplyId = 7, VELLABEXRowId = 50, Message = "Б." });
                 AddTable(zip, "TBLPU6PACK", new TBLPU6PACK { PU6PackId = 1, PackNum = 1, PayerId = 100, UNN = 190000001, PU6Type = "И", Year = 2024, Quarter = 4, PU6Count = 1 });
                 AddTable<TBLASURPAID>(zip, "TBLASURPAID");
                 AddTable(zip, "tblPU6",
@@ -81,6 +81,7 @@ namespace VELLABEX.Nabivalka.PU6.Tests
                 Assert.Single(new PackDB().GetPacksByFilter(2024, 0, PU6Type.None, 0, null, null, null, 0));
                 Assert.Equal("ИВАН", Assert.Single(new PersonDB().GetPersons()).FirstName);
                 Assert.Equal(5, Assert.Single(new ReportDB().GetReports()).ReportId);
+                Assert.Equal("А.Б.", new VELLABEXReplyDB().LoadFromDB(5).Messages[1]);
             }
         }
 

@@ -56,8 +56,8 @@ ORDER BY row.orderNum";
                         if (!reader.IsDBNull(0))
                             rowNum = reader.GetInt32(0);
                         msg = reader.GetString(1);
-                        if (rowNum == 0 && reply.Messages.ContainsKey(0))
-                            reply.Messages[0] += msg; // Объединяем сообщения, отображаемые в одной ячейке.
+                        if (reply.Messages.ContainsKey(rowNum))
+                            reply.Messages[rowNum] += msg; // Объединяем сообщения, отображаемые в одной ячейке.
                         else reply.Messages.Add(rowNum, msg);
                     }
                 }
