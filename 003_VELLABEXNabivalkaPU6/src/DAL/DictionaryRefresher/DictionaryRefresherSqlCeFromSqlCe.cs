@@ -300,12 +300,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
         private static void UpdateTableWithAutoIncrementId(string tableName, SQLiteConnection sourceConnection,
             SQLiteConnection targetConnection, SQLiteTransaction targetTransaction, out string autoIncrementColumnName)
         {
-            var commandText = $"SET IDENTITY_INSERT {QuoteIdentifier(tableName)} ON";
-            using (SQLiteCommand setIdentityInsertOnTarget = new SQLiteCommand(commandText, targetConnection, targetTransaction))
-                setIdentityInsertOnTarget.ExecuteNonQuery();
-            using (SQLiteCommand setIdentityInsertOnSource = new SQLiteCommand(commandText, sourceConnection))
-                setIdentityInsertOnSource.ExecuteNonQuery();
-
+            // SQLite has no IDENTITY_INSERT: an INTEGER PRIMARY KEY column takes the copied ids as they are.
             string deleteCommandText = string.Format("DELETE FROM {0}", QuoteIdentifier(tableName));
             using (SQLiteCommand delCommandTbl = new SQLiteCommand(deleteCommandText, targetConnection, targetTransaction))
             {
@@ -346,12 +341,6 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
                     }
                 }
             }
-
-            commandText = $"SET IDENTITY_INSERT {QuoteIdentifier(tableName)} OFF";
-            using (SQLiteCommand setIdentityInsertOnSource = new SQLiteCommand(commandText, sourceConnection))
-                setIdentityInsertOnSource.ExecuteNonQuery();
-            using (SQLiteCommand setIdentityInsertOnTarget = new SQLiteCommand(commandText, targetConnection, targetTransaction))
-                setIdentityInsertOnTarget.ExecuteNonQuery();
         }
 
         private static void SetInitialValueForAutoIncrementId(SQLiteConnection connection, string tableName, string autoIncrementColumnName)
@@ -361,8 +350,7 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
             using (SQLiteCommand command = new SQLiteCommand(
                         $"select max({QuoteIdentifier(autoIncrementColumnName)}) from {QuoteIdentifier(tableName)}", connection))
             {
-                SQLiteDataReader reader = command.ExecuteReader();
-
+                using (SQLiteDataReader reader = command.ExecuteReader())
                 if (reader.Read())
                 {
                     currentMaxValue = (reader.IsDBNull(0)) ? 1 : reader.GetInt64(0);
@@ -372,10 +360,13 @@ namespace VELLABEX.Nabivalka.PU6.DAL.DictionaryRefresher
             connection.Close();
             connection.Open();
 
+            // SQLite keeps the last id of an AUTOINCREMENT table in sqlite_sequence; the next id is one more.
             using (SQLiteCommand command = new SQLiteCommand(
-                $"ALTER TABLE {QuoteIdentifier(tableName)} ALTER COLUMN {QuoteIdentifier(autoIncrementColumnName)} IDENTITY ({currentMaxValue + 1},1)",
+                "UPDATE sqlite_sequence SET seq = @seq WHERE name = @name COLLATE NOCASE",
                 connection))
             {
+                command.Parameters.AddWithValue("@seq", currentMaxValue);
+                command.Parameters.AddWithValue("@name", tableName);
                 command.ExecuteScalar();
             }
         }
